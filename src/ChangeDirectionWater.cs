@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class ChangeDirectionWater : MonoBehaviour
+{
+    [SerializeField]
+    private ParticleSystem particle;
+
+    [HeaderAttribute("Settings")]
+    [SerializeField]
+    private float thrust = 100f;
+
+    [SerializeField]
+    private int minMagnitude = 8;
+    [SerializeField]
+    private int maxMagnitude = 20;
+
+    [SerializeField]
+    private int magnitudeForParticle = 20;
+
+    [SerializeField]
+    private float secParticle = .5f;
+
+    private float delayParticle;
+
+    /// <summary>
+    /// Only the thrust along the point's right axis is used; the velocity argument is ignored.
+    /// </summary>
+    public void ChangeDirection(Rigidbody2D water, Transform _posAddForce, float oldVelocity)
+    {
+        water.AddForce(_posAddForce.right * thrust);
+    }
+
+    private void Update()
+    {
+    }
+}

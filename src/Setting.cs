@@ -1,0 +1,36 @@
+using Facebook.Unity;
+using NorriLix;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class Setting : MonoBehaviour
+{
+    [SerializeField] private Toggle audioToggle;
+    private void Start()
+    {
+        audioToggle.isOn = AudioListener.volume == 1;
+    }
+
+    public void ToggleSound(bool isOn)
+    {
+        AudioListener.volume = isOn ? 1 : 0;
+    }
+
+    public async void Logout()
+    {
+        if (Social.Info.network != "Private")
+        {
+            Social.Logout();
+        }
+        Local.ResetProfileToResource();
+        await SceneTransition.Instance.TransitionAsync(SceneTransition.Mode.FADE_IN);
+        SceneManager.LoadScene("Title");
+        Destroy(UserData.Instance.gameObject);
+    }
+
+    public void AutoWin()
+    {
+        GameManager.Instance?.stage.AutoWin();
+    }
+}

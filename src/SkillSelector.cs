@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a placed skill as selected or not, toggling its selector and raising OnActive with the new
+/// state.
+/// </summary>
+public class SkillSelector : MonoBehaviour {
+    [SerializeField] GameObject selector;
+
+    public CallbackActive OnActive;
+    [System.Serializable]
+    public class CallbackActive : UnityEngine.Events.UnityEvent<bool> { }
+
+    public bool IsActive { get; private set; }
+
+    public void Active() {
+        IsActive = true;
+        selector.gameObject.SetActive(true);
+        OnActive.Invoke(true);
+    }
+
+    public void Inactive() {
+        IsActive = false;
+        selector.gameObject.SetActive(false);
+        OnActive.Invoke(false);
+    }
+}
