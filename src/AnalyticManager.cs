@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using NorriLix;
-using NorriLix.Social;
+using static NorriLix.Social;
 
 public class AnalyticManager
 {

@@ -1,5 +1,4 @@
 using NorriLix;
-using NorriLix.Pooling;
 using UnityEngine;
 
 /// <summary>

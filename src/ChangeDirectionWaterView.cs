@@ -66,7 +66,7 @@ public class ChangeDirectionWaterView : MonoBehaviour
 
         // Shoots at most one drop every secPerShootWater seconds, and none while the game is still
         // in Init.
-        if (waterQueues.Count > 0 && GameManager.Instance.status != GameManager.Status.Init && secDelayWater <= 0)
+        if (waterQueues.Count > 0 && GameManager.Instance.status != GameManager.Status.BEFORE_RAIN && secDelayWater <= 0)
         {
             secDelayWater = secPerShootWater;
             var water = waterQueues[0];

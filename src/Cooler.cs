@@ -40,7 +40,7 @@ public class Cooler : MonoBehaviour
         }
 
         // Condensation waits while the game is still in Init.
-        if (gasCondensationList.Count > 0 && GameManager.Instance.status != GameManager.Status.Init && secDelayCondensation <= 0)
+        if (gasCondensationList.Count > 0 && GameManager.Instance.status != GameManager.Status.BEFORE_RAIN && secDelayCondensation <= 0)
         {
             secDelayCondensation = secPerCondensation;
             var gasCondensation = gasCondensationList[0];

@@ -5,7 +5,7 @@ using System;
 using UnityEngine.UI;
 using System.Threading.Tasks;
 using NorriLix;
-using NorriLix.Social;
+using static NorriLix.Social;
 
 /// <summary>
 /// One calendar slot per checkmarkAnims entry; collects and stampParticles are indexed alongside

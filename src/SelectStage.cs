@@ -278,7 +278,7 @@ public class SelectStage : MonoBehaviour
             o.SetActive(!complete);
         });
 
-        AudioManager.Instance.ChangeBGM(complete ? BGMType.MAP_CLEAR : BGMType.MAP);
+        AudioManager.Instance.ChangeBGM(complete ? BGMType.SELECTSTAGE_WATER : BGMType.SELECTSTAGE_NOWATER);
     }
 
     private void SetupValuesForUpdateSelectButtons(out bool setedLocator, out List<StageProfileData> stages, out bool needAnimateLocator)

@@ -121,7 +121,7 @@ public class SkillPanel : MonoBehaviour {
     }
 
     bool CanDragForPlaceSkill(int typeIdx) {
-        return GameManager.Instance.status == Status.WAITING_SIMULATION
+        return GameManager.Instance.status == GameManager.Status.BEFORE_RAIN
                 && countSkillDict[(TypeSkill)typeIdx] > 0;
     }
 

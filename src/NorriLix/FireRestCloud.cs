@@ -210,7 +210,7 @@ namespace NorriLix
         public async Task<AgentResponse> GetTopFriends(string network, int limit)
         {
 
-            friendData.ClearItems();
+            friendData.RemoveAll();
             friendRetrieved = 0;
 
             foreach (var friend in Social.Info.friends)
@@ -404,6 +404,22 @@ namespace NorriLix
             Debug.Log($"update gift response: {putResult}");
             return true;
 
+        }
+
+
+        public Task<string> SignIn(string email, string password)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<AgentResponse> SetValueAsync(string path, object value)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<AgentResponse> GetValueAsync(string path)
+        {
+            throw new System.NotImplementedException();
         }
 
 

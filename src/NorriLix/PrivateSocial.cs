@@ -43,5 +43,30 @@ namespace NorriLix
             };
 
         }
+
+        public Task<bool> Logout()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<bool> PostRecommend()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<bool> PostScore(int score)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<bool> PostAchievement(string id)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public Task<bool> Invite()
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

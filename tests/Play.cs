@@ -1,0 +1,33 @@
+// Test helpers: a fresh game on its own data folder, started as the host starts it.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play
+{
+    static bool booted;
+
+    // A new device: empty world, empty PlayerPrefs, the stand-ins emptied, then the first scene.
+    public static void NewGame(string dataPath = null)
+    {
+        Application.persistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Host.Reset();
+        Device.LocalNotifications.CancelAll();
+        Firebase.Database.FirebaseDatabase.Reset();
+        Firebase.Auth.FirebaseAuth.Reset();
+        Firebase.Functions.FirebaseFunctions.Reset();
+        Firebase.Analytics.FirebaseAnalytics.Reset();
+        Facebook.Unity.FB.Reset();
+        Debug.echo = false;
+        if (!booted) { Game.Boot(); booted = true; }
+        else Host.Start(Scenes.First);
+    }
+
+    public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, seconds), "timed out");
+    public static void Scene(string name, double seconds = 10) => Until(() => Host.ActiveScene == name, seconds);
+    public static void Click(string name) { Assert.True(Host.Click(name), "no " + name); Host.Frame(); }
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+}
