@@ -11,6 +11,7 @@ public static class Kit
     {
         var canvas = (RectTransform)Go(name, null, true).transform;
         canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+        canvas.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
         return canvas;
     }
 

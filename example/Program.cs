@@ -65,6 +65,17 @@ public static class Commands
                 return $"scene: {Host.ActiveScene}\n" + string.Join("\n", Host.Texts().Where(t => t != "").Select(t => "  " + t));
             case "click":
                 return Host.Click(arg) ? "" : $"no button or toggle named {arg}";
+            case "tap":
+                if (!(Screen(arg) is Vector2 at)) return $"no object named {arg}";
+                Host.Pointer(at, true);
+                Host.Frame();
+                Host.Pointer(at, false);
+                Host.Frame();
+                return "";
+            case "drag":
+                if (!(Screen(arg) is Vector2 from) || !(Screen(w.Length > 2 ? w[2] : null) is Vector2 to)) return "drag NAME TARGET: unknown name or point";
+                Drag(arg, from, to);
+                return "";
             case "key":
                 var key = Enum.Parse<KeyCode>(arg, true);
                 Host.Key(key, true);
@@ -81,5 +92,36 @@ public static class Commands
             default:
                 return $"unknown command {w[0]}";
         }
+    }
+
+    // The screen point of a world object, a UI element, or a world point "x,y".
+    static Vector2? Screen(string target)
+    {
+        if (target == null) return null;
+        var go = GameObject.Find(target);
+        if (go != null) return go.transform is RectTransform ? (Vector2)go.transform.position : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
+        var xy = target.Split(',');
+        if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x) ||
+            !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)) return null;
+        return Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
+    }
+
+    // A UI drag (the element's EventTrigger) or a pointer drag over the world, in small moves.
+    public static void Drag(string name, Vector2 from, Vector2 to)
+    {
+        bool ui = GameObject.Find(name).GetComponent<UnityEngine.EventSystems.EventTrigger>() != null;
+        Host.Pointer(from, true);
+        if (ui) Host.Trigger(name, UnityEngine.EventSystems.EventTriggerType.BeginDrag, from);
+        Host.Frame();
+        for (int i = 1; i <= 10; i++)
+        {
+            var p = Vector2.Lerp(from, to, i / 10f);
+            Host.Pointer(p, true);
+            if (ui) Host.Trigger(name, UnityEngine.EventSystems.EventTriggerType.Drag, p);
+            Host.Frame();
+        }
+        Host.Pointer(to, false);
+        if (ui) Host.Trigger(name, UnityEngine.EventSystems.EventTriggerType.EndDrag, to);
+        Host.Frame();
     }
 }

@@ -15,10 +15,11 @@ public static partial class Scenes
     {
         Host.RegisterScene(First, BuildInit);
         Host.RegisterScene("Title", BuildTitle);
-        RegisterGameScenes();
+        RegisterStories();
+        RegisterMaps();
+        RegisterLevels();
+        RegisterTutorialsAndGalleries();
     }
-
-    static partial void RegisterGameScenes();
 
     // The objects that live across scenes; each scene holds copies, which destroy themselves.
     static void Persistent()

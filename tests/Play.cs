@@ -1,6 +1,8 @@
 // Test helpers: a fresh game on its own data folder, started as the host starts it.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using UnityEngine.SceneManagement;
 using UnityEngine;
 using Xunit;
 
@@ -29,5 +31,17 @@ public static class Play
     public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, seconds), "timed out");
     public static void Scene(string name, double seconds = 10) => Until(() => Host.ActiveScene == name, seconds);
     public static void Click(string name) { Assert.True(Host.Click(name), "no " + name); Host.Frame(); }
+    // A guest at a stage's scene, as the stage popup opens it; started unless the score tutorial waits.
+    public static void GuestAt(string scene, bool started = true)
+    {
+        NewGame();
+        Scene("Title");
+        Click("Guest");
+        Until(() => UserData.Instance.playerProfile != null, 8);
+        Host.Invoke(() => { UserData.Instance.SetupTopFriends(new List<NorriLix.UserInfo>()); SceneManager.LoadScene(scene); });
+        Scene(scene);
+        if (started) Until(() => Find<Stage>().StartTime > 0, 5);
+    }
+
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 }

@@ -34,6 +34,11 @@ namespace UnityEngine
         public PlaceholderController Then(string from, string to, float length = 1f) => On(null, to, null, from, length);
 
         public PlaceholderController With(StateMachineBehaviour behaviour) { behaviours.Add(behaviour); return this; }
+
+        // An animation event: when `state` plays past the normalized time `at`, the function is sent
+        // to the animator's object (SendMessage), as a clip's AnimationEvent is.
+        public PlaceholderController Event(string state, string function, float at = 1f) { events.Add((state, at, function)); return this; }
+        internal readonly List<(string state, float at, string function)> events = new List<(string, float, string)>();
     }
 
     public struct AnimatorStateInfo
@@ -85,8 +90,11 @@ namespace UnityEngine
         {
             if (destroyed || !isActiveAndEnabled || Controller == null) return;
             if (state == null) Enter();
+            var before = timeInState;
             timeInState += dt * speed;
             var info = GetCurrentAnimatorStateInfo(0);
+            foreach (var e in Controller.events.Where(e => e.state == state).ToList())
+                if (before < e.at * info.length && info.normalizedTime >= e.at) gameObject.SendMessage(e.function);
             foreach (var t in Controller.transitions)
             {
                 if (t.from != null && t.from != state || t.to == state && t.parameter == null) continue;
