@@ -121,8 +121,9 @@ public static partial class Scenes
         Text("DryText", before.transform, "The fountain is dry");
         var after = Go("AfterGroup", picture.transform);
         Text("FlowText", after.transform, "The fountain flows");
+        var tutorial = Panel("GalleryTutorial", canvas, true);
         var manager = Add<GalleryManager>(Go("GalleryManager"), "needGroupPos", true, "camera", camera, "group", picture,
-            "beforeGroup", before, "afterGroup", after,
+            "beforeGroup", before, "afterGroup", after, "tutorial", tutorial,
             "doors", new[] { 1, 2 }.Select(i => Animator(Go("Door" + i, after.transform), Idle().On("open", "Open").On("forceOpen", "Opened"))).ToList(),
             "maskWaterAnim", Animator(Go("WaterMask", after.transform), Idle().On("open", "Open")));
         foreach (var shape in new[] { "16_9", "4_3" })
@@ -137,7 +138,6 @@ public static partial class Scenes
                 return piece;
             }).ToList());
         }
-        var tutorial = Panel("GalleryTutorial", canvas, true);
         Text("GalleryTutorialText", tutorial, "Every stage won with a star adds a piece of the picture");
         Button("CloseGalleryTutorial", tutorial, manager, "CloseTutorial");
         Button("BackToMap", canvas, manager, "GoBack");

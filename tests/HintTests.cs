@@ -9,7 +9,7 @@ using Xunit;
 public class HintTests
 {
     // A guest with a seeded profile, at a level as the stage popup opens it.
-    public static void GuestAt(string scene, Action<PlayerProfile, StageProfile> seed)
+    internal static void GuestAt(string scene, Action<PlayerProfile, StageProfile> seed)
     {
         Guest.Login(seed);
         Host.Invoke(() => { UserData.Instance.SetupTopFriends(new List<UserInfo>()); SceneManager.LoadScene(scene); });

@@ -32,8 +32,18 @@ public class MapTests
         Assert.Equal((1, 0), (Active("Stage3", "star"), Active("Stage3", "bonus")));
         Assert.Equal(LocatorPos(4), Host.Find("Locator").transform.position);
 
-        // The UI tutorial first; the daily reward opens once it is skipped.
+        // The UI tutorial first; the daily reward opens once it is skipped, also after a visit to
+        // another map (whose daily reward, still waiting, must not count the day again).
         Assert.True(Guest.Shows("Tap a stage to play"));
+        Assert.False(Host.Find("Map1").GetComponent<Button>().interactable);
+        Play.Click("Map2");
+        Play.Scene("Map2");
+        Host.Frame();
+        Assert.True(Guest.Shows("World locked") && Guest.Shows("clouds"));
+        Assert.Equal("x10", Text("RequiredStars"));
+        Host.Run(1.5);
+        Play.Click("BackToMap");
+        Play.Scene("Map1");
         Host.Run(1.5);
         Assert.False(Guest.Shows("Claim"));
         Play.Click("SkipTutorial");
@@ -41,16 +51,7 @@ public class MapTests
         Guest.UntilShown("Claim");
         Play.Click("Claim");
         Guest.UntilShown("CloseDaily");
-        Play.Click("CloseDaily");
-
-        Assert.False(Host.Find("Map1").GetComponent<Button>().interactable);
-        Play.Click("Map2");
-        Play.Scene("Map2");
-        Host.Frame();
-        Assert.True(Guest.Shows("World locked") && Guest.Shows("clouds"));
-        Assert.Equal("x10", Text("RequiredStars"));
-        Play.Click("BackToMap");
-        Play.Scene("Map1");
+        Assert.Equal(1, Local.GetProfile<DailyRewardProfile>().totalDay);
     }
 
     [Fact]

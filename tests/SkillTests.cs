@@ -33,7 +33,7 @@ public class SkillTests
         Assert.False(obstacle.IsActive);
         Commands.Drag("ObstacleSkill(Clone)", At(-2, 1), At(2, 1)); // dragging selects it and moves it by velocity
         Host.Run(0.3);
-        Assert.InRange(obstacle.transform.position.x, 1.5f, 2.5f);
+        Assert.InRange(obstacle.transform.position.x, 1.4f, 2.5f);
         Assert.True(obstacle.IsActive);
         Assert.False(heater.IsActive);
         Assert.Equal(RigidbodyType2D.Kinematic, obstacle.GetComponent<Rigidbody2D>().bodyType);

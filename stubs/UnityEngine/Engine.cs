@@ -146,7 +146,7 @@ namespace UnityEngine
             {
                 if (c is Transform) { DestroyNow(c.gameObject); return; }
                 DestroyComponent(c);
-                c.gameObject.components.Remove(c);
+                c.go.components.Remove(c);
             }
             else obj.destroyed = true;
         }

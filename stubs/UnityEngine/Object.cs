@@ -164,7 +164,12 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject go;
-        public GameObject gameObject { get => go; internal set => go = value; }
+        // As in Unity, a destroyed component's gameObject throws (a stale async call stops there).
+        public GameObject gameObject
+        {
+            get => destroyed ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.") : go;
+            internal set => go = value;
+        }
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
@@ -193,6 +198,11 @@ namespace UnityEngine
             }
         }
         public bool isActiveAndEnabled => m_Enabled && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Coroutine
