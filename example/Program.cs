@@ -17,7 +17,16 @@ public static class Game
     {
         Scenes.RegisterAll();
         UnityWebRequest.origins["https://functions.example"] = CloudFunction.CloudFunctionServer.Start();
+        RegisterFacebookAccounts();
         Host.Start(Scenes.First);
+    }
+
+    // The Facebook accounts the device can pick (`facebook ID`): three friends.
+    public static void RegisterFacebookAccounts()
+    {
+        Facebook.Unity.FB.RegisterAccount("1001", "Ann", "Lee", "ann@example.com", "1002", "1003");
+        Facebook.Unity.FB.RegisterAccount("1002", "Ben", "Ray", "ben@example.com", "1001", "1003");
+        Facebook.Unity.FB.RegisterAccount("1003", "Cat", "Kim", "cat@example.com", "1001", "1002");
     }
 }
 
@@ -89,6 +98,9 @@ public static class Commands
             case "online":
                 Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
                 return "";
+            case "facebook":
+                try { Facebook.Unity.FB.SetDeviceAccount(arg); return ""; }
+                catch (ArgumentException e) { return e.Message; }
             default:
                 return $"unknown command {w[0]}";
         }

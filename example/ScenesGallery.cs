@@ -25,27 +25,8 @@ public static partial class Scenes
     static void BuildTutorial(StageData data)
     {
         var canvas = CommonUi();
-        var waterPrefab = Prefab("Water");
-        waterPrefab.tag = "Water";
-        Add<Rigidbody2D>(waterPrefab);
-        Add<CircleCollider2D>(waterPrefab, "radius", 0.1f);
-        var cloudObj = Body("Cloud", new Vector3(0, 3.5f, 0), "Cloud");
-        Box(cloudObj, new Vector2(8, 1.5f));
-        var spawns = new List<Transform>();
-        var gears = new List<Gear>();
-        foreach (var x in new[] { -3f, 3f })
-        {
-            spawns.Add(Body("SpawnPoint", new Vector3(x, 3f, 0), "Untagged").transform);
-            var gear = Body("Gear" + spawns.Count, new Vector3(x, -2f, 0), "Gear");
-            Box(gear, new Vector2(1.5f, 1f), true);
-            gears.Add(Add<Gear>(gear, "progressPerTake", 10));
-            Add<GearView>(gear, "maxScaleMask", Vector3.one);
-        }
-        var cloud = Add<CloudGenerator>(cloudObj, "waterPrefab", Add<Water>(waterPrefab, "massNormalWater", 1f, "massFloatWater", 0.5f), "_posList", spawns);
-        var floor = Body("Ground", new Vector3(0, -4.8f, 0), "Untagged");
-        floor.layer = LayerMask.NameToLayer("Ground");
-        Box(floor, new Vector2(40, 0.5f));
-        Add<WaterDestroyer>(floor);
+        var (cloudObj, water, spawns, gears) = World();
+        var cloud = Add<CloudGenerator>(cloudObj, "waterPrefab", water, "_posList", spawns);
 
         SkillsGroup(canvas);
         var manager = Add<TutorialManager>(Go("TutorialManager"));

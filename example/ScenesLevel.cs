@@ -27,37 +27,46 @@ public static partial class Scenes
 
     static PlaceholderController Idle() => new PlaceholderController("Idle");
 
-    static void BuildLevel(StageData data)
+    // The world a level and a tutorial hold: the water prefab, the cloud with a spawn point over
+    // each of two gears, and the floor that removes water.
+    static (GameObject cloud, Water water, List<Transform> spawns, List<Gear> gears) World()
     {
-        var canvas = CommonUi();
-        var gameManager = Add<GameManager>(Go("GameManager"));
-
-        // The world: cloud, spawn points over the gears, gears, bonus, floor.
         var waterPrefab = Prefab("Water");
         waterPrefab.tag = "Water";
         Add<Rigidbody2D>(waterPrefab);
         Add<CircleCollider2D>(waterPrefab, "radius", 0.1f);
         var water = Add<Water>(waterPrefab, "massNormalWater", 1f, "massFloatWater", 0.5f);
+        var cloud = Body("Cloud", new Vector3(0, 3.5f, 0), "Cloud");
+        Box(cloud, new Vector2(8, 1.5f));
+        var spawns = new List<Transform>();
+        var gears = new List<Gear>();
+        foreach (var x in new[] { -3f, 3f })
+        {
+            spawns.Add(Body("SpawnPoint", new Vector3(x, 3f, 0), "Untagged").transform);
+            var gear = Body("Gear" + spawns.Count, new Vector3(x, -2f, 0), "Gear");
+            Box(gear, new Vector2(1.5f, 1f), true);
+            gears.Add(Add<Gear>(gear, "progressPerTake", 10));
+            Add<GearView>(gear, "_trfSprMask", Go("Mask", gear.transform).transform,
+                "particleTakeGear", Add<ParticleSystem>(Go("GearParticle", gear.transform)), "maxScaleMask", Vector3.one);
+        }
+        var floor = Body("Ground", new Vector3(0, -4.8f, 0), "Untagged");
+        floor.layer = LayerMask.NameToLayer("Ground");
+        Box(floor, new Vector2(40, 0.5f));
+        Add<WaterDestroyer>(floor);
+        return (cloud, water, spawns, gears);
+    }
+
+    static void BuildLevel(StageData data)
+    {
+        var canvas = CommonUi();
+        var gameManager = Add<GameManager>(Go("GameManager"));
+
+        var (cloudObj, water, spawns, _) = World();
         var gasPrefab = Prefab("Gas");
         gasPrefab.tag = "Gas";
         Add<Rigidbody2D>(gasPrefab, "gravityScale", 0f, "mass", 0.01f);
         Add<CircleCollider2D>(gasPrefab, "radius", 0.1f);
         Add<Gas>(gasPrefab);
-
-        var cloudObj = Body("Cloud", new Vector3(0, 3.5f, 0), "Cloud");
-        Box(cloudObj, new Vector2(8, 1.5f));
-        var spawns = new List<Transform>();
-        var gearX = new[] { -3f, 3f };
-        foreach (var x in gearX)
-        {
-            spawns.Add(Body("SpawnPoint", new Vector3(x, 3f, 0), "Untagged").transform);
-            var gear = Body("Gear" + spawns.Count, new Vector3(x, -2f, 0), "Gear");
-            Box(gear, new Vector2(1.5f, 1f), true);
-            Add<Gear>(gear, "progressPerTake", 10);
-            Add<GearView>(gear, "_trfSprMask", Go("Mask", gear.transform).transform,
-                "particleTakeGear", Add<ParticleSystem>(Go("GearParticle", gear.transform)),
-                "maxScaleMask", Vector3.one);
-        }
         var cloud = Add<CloudGenerator>(cloudObj, "waterPrefab", water, "gasPrefab", gasPrefab,
             "waterParent", Go("Waters").transform, "gasParent", Go("Gases").transform, "gasPos", Go("GasPos").transform,
             "cloudEmoteAnim", Animator(Go("CloudEmote", cloudObj.transform), Idle()),
@@ -69,10 +78,6 @@ public static partial class Scenes
         Box(bonus, new Vector2(1f, 1f), true);
         Add<BonusItemView>(bonus, "progressPerTake", 10, "_trfSprMask", Go("Mask", bonus.transform).transform,
             "particleTakeBonus", Add<ParticleSystem>(Go("BonusParticle", bonus.transform)));
-        var floor = Body("Ground", new Vector3(0, -4.8f, 0), "Untagged");
-        floor.layer = LayerMask.NameToLayer("Ground");
-        Box(floor, new Vector2(40, 0.5f));
-        Add<WaterDestroyer>(floor);
 
         // The round's controllers.
         var stageObj = Go("Stage");

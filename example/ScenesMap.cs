@@ -68,6 +68,7 @@ public static partial class Scenes
         var scroll = Add<ScrollRect>(Go("Scroll", canvas, true));
         scroll.content = Panel("Content", scroll.transform);
         var locator = Panel("Locator", scroll.content);
+        var locatorPicture = Add<RawImage>(Go("LocatorPicture", locator, true));
         var buttons = new List<SelectButtonInfo>();
         for (int i = 0; i < 10; i++)
         {
@@ -98,7 +99,7 @@ public static partial class Scenes
         Text("StarLabel", canvas, "Stars");
         Set(select, "selectButtonInfos", buttons, "locator", locator, "scrollRect", scroll,
             "starAmountText", Text("StarAmount", canvas, "0"), "starSlider", Add<Slider>(Go("StarBar", canvas, true)),
-            "openWorldAnim", openWorld, "cloudGroupRTrf", clouds, "blockTouchPanel", Panel("BlockTouch", canvas, true),
+            "profileLocator", locatorPicture, "openWorldAnim", openWorld, "cloudGroupRTrf", clouds, "blockTouchPanel", Panel("BlockTouch", canvas, true),
             "needCheckWorldUnlock", world > 1, "requiesStarUnlock", 10 * (world - 1), "rTrfPopupWorldLocked", locked,
             "requiesStarUnlockText", requiredStars, "popupEnding", ending, "tutorialUIRTrf", tutorial);
 
@@ -143,6 +144,7 @@ public static partial class Scenes
             "collects", collects, "close", Button("CloseDaily", dailyPanel, daily, "Close"),
             "candy", Panel("FlyingCandy", canvas, true), "targetCandy", candyUi.transform);
         Button("DailyReward", canvas, daily, "Open");
+        Button("Invite", canvas, select, "InviteFacebook");
 
         // Friends and gifts (Facebook players): the lists, sending and accepting gifts.
         var mapLoading = Panel("MapLoading", canvas, true);

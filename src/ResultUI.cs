@@ -241,10 +241,9 @@ public class ResultUI : MonoBehaviour
 
         if (Social.Info.network == "Facebook")
         {
-            var users = new System.Collections.Generic.List<UserInfo>(UserData.Instance.TopFriends);
+            var users = UserData.Instance.TopFriends.Where(u => u != currentUser).Append(player).ToList();
             users = users.OrderByDescending(u => u.score).ToList();
-            // The player object is new, so IndexOf only finds it if UserInfo equality matches by
-            // value; otherwise the rank shows 0.
+            // The player's entry is this run's, so IndexOf finds the new object.
             playerProfile.SetupData(users.IndexOf(player) + 1, player);
 
             // Unused friend slots are hidden when there are fewer friends than slots.

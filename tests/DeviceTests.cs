@@ -4,12 +4,6 @@ using Xunit;
 
 public class DeviceTests
 {
-    static Vector2 At(float x, float y) => Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
-    static void Rain()
-    {
-        var cloud = At(0, 3.5f);
-        Host.Pointer(cloud, true); Host.Frame(); Host.Pointer(cloud, false); Host.Frame();
-    }
     static Water Drop(float x, float y)
     {
         Host.Invoke(() => GameManager.Instance.cloudGenerator.InstantiateWater(new Vector3(x, y, 0)));
@@ -20,13 +14,13 @@ public class DeviceTests
     public void HeaterMeltsIceEvaporatesWaterCoolerCondensesGasAndPipeShootsWater()
     {
         Play.GuestAt("Level1-4");
-        Commands.Drag("HeaterButton", At(0, 0), At(-6, -1));
-        Commands.Drag("CoolerButton", At(0, 0), At(-6, 2));
-        Commands.Drag("ChangeDirectionButton", At(0, 0), At(-3, 1));
+        Play.Do("drag HeaterButton -6,-1");
+        Play.Do("drag CoolerButton -6,2");
+        Play.Do("drag ChangeDirectionButton -3,1");
         var ice = Play.Find<IceBlockView>();
         Host.Run(1.2);
         Assert.Equal(10, ice.RemainingWater); // nothing works before the rain
-        Rain();
+        Play.Do("tap Cloud");
         Play.Until(() => ice.RemainingWater == 7, 5);
         Assert.True(GameObject.Find("IceModel2"));
         var gas = Object.FindObjectsOfType<Gas>().ToList();
@@ -44,7 +38,7 @@ public class DeviceTests
     public void CirculatingWaterHoleFloorAndSwitchGate()
     {
         Play.GuestAt("Level2-1");
-        Rain();
+        Play.Do("tap Cloud");
         var floating = Drop(6, 3);
         Play.Until(() => floating.gameObject.layer == LayerMask.NameToLayer("FloatWater"), 3);
         var inHole = Drop(7.5f, 0);

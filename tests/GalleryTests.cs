@@ -20,7 +20,7 @@ public class GalleryTests
     [Fact]
     public void FirstWinOfAGalleryStageOpensTheGalleryAndItsTutorialThenTheMap()
     {
-        HintTests.GuestAt("Level1-1", (player, _) => { player.storyScenes.Add("Story1"); player.guideCalculateScore = true; });
+        Play.GuestAt("Level1-1", seed: (player, _) => { player.storyScenes.Add("Story1"); player.guideCalculateScore = true; });
         AutoWinThenNext();
         Play.Scene("Gallery1");
         Host.Frame();
@@ -35,7 +35,7 @@ public class GalleryTests
     [Fact]
     public void WorldsLastWinGoesThroughItsAfterStoryToTheGalleryUnlockThenTheNextMapAndLaterTheStaticGallery()
     {
-        HintTests.GuestAt("Level1-10", Guest.Passed(9));
+        Play.GuestAt("Level1-10", seed: Guest.Passed(9));
         AutoWinThenNext();
         Play.Scene("Story2");
         Guest.Press(KeyCode.Space);

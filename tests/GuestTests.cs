@@ -21,7 +21,8 @@ public static class Guest
             Local.SaveProfile();
         }
         Play.Click("Guest");
-        Play.Scene(scene);
+        if (scene != null) Play.Scene(scene);
+        else Play.Until(() => UserData.Instance.playerProfile != null, 8);
     }
 
     // Stages 1..last passed with the given stars; Story1 seen.

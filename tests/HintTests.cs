@@ -8,21 +8,12 @@ using Xunit;
 
 public class HintTests
 {
-    // A guest with a seeded profile, at a level as the stage popup opens it.
-    internal static void GuestAt(string scene, Action<PlayerProfile, StageProfile> seed)
-    {
-        Guest.Login(seed);
-        Host.Invoke(() => { UserData.Instance.SetupTopFriends(new List<UserInfo>()); SceneManager.LoadScene(scene); });
-        Play.Scene(scene);
-        Play.Until(() => Play.Find<Stage>().StartTime > 0, 5);
-    }
-
     static float SpeakerY => ((RectTransform)Host.Find("Speaker").transform).anchorMin.y;
 
     [Fact]
     public void UnlockSpendsACandyOrOpensNotEnoughCandyPagesTheHintsAndTheArrowShowsOnceAfterARestart()
     {
-        GuestAt("Level1-2", (player, stages) => { Guest.Passed(1)(player, stages); player.candy = 1; });
+        Play.GuestAt("Level1-2", seed: (player, stages) => { Guest.Passed(1)(player, stages); player.candy = 1; });
         var hints = Local.GetConfig<HintConfig>().stages.Single(s => s.stage == 2).hints.Select(h => h.message).ToList();
         Assert.False(Host.Find("HintArrow"));
         Play.Click("Hint");

@@ -9,12 +9,6 @@ using Xunit;
 public class LevelTests
 {
 
-    static void Tap(string name)
-    {
-        var screen = (Vector2)Camera.main.WorldToScreenPoint(GameObject.Find(name).transform.position);
-        Host.Pointer(screen, true); Host.Frame();
-        Host.Pointer(screen, false); Host.Frame();
-    }
 
     static bool Started => Play.Find<Stage>().StartTime > 0;
     static ResultUI Result => GameManager.Instance.resultUI;
@@ -31,7 +25,7 @@ public class LevelTests
         Assert.True(UserData.Instance.playerProfile.guideCalculateScore);
         Host.Run(1.2);
         Assert.InRange(StarBar, 0.9f, 0.99f);
-        Tap("Cloud");
+        Play.Do("tap Cloud");
         Play.Until(() => GameObject.Find("Gear1") == null && GameObject.Find("Gear2") == null, 20);
         Play.Until(() => Object.FindObjectsOfType<Animator>().Count(a => a.GetCurrentAnimatorStateInfo(0).IsName("GetGear")) == 2, 3);
         Play.Until(() => Result.opened, 25);
@@ -77,8 +71,7 @@ public class LevelEndTests
     {
         Play.GuestAt("Level1-2");
         var candy = UserData.Instance.playerProfile.candy;
-        var tap = (Vector2)Camera.main.WorldToScreenPoint(GameObject.Find("Cloud").transform.position);
-        Host.Pointer(tap, true); Host.Frame(); Host.Pointer(tap, false); Host.Frame();
+        Play.Do("tap Cloud");
         Play.Until(() => GameManager.Instance.status == GameManager.Status.EXTRA_TIME, 10);
         GameObject.Find("Bonus").transform.position = new Vector3(-3, -2, 0);
         Play.Until(() => GameManager.Instance.resultUI.opened, 15);

@@ -31,17 +31,18 @@ public static class Play
     public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, seconds), "timed out");
     public static void Scene(string name, double seconds = 10) => Until(() => Host.ActiveScene == name, seconds);
     public static void Click(string name) { Assert.True(Host.Click(name), "no " + name); Host.Frame(); }
-    // A guest at a stage's scene, as the stage popup opens it; started unless the score tutorial waits.
-    public static void GuestAt(string scene, bool started = true)
+    // A guest (with a seeded profile) at a stage's scene, as the stage popup opens it; started
+    // unless the score tutorial or an overlay waits.
+    public static void GuestAt(string scene, bool started = true, Action<NorriLix.PlayerProfile, NorriLix.StageProfile> seed = null)
     {
-        NewGame();
-        Scene("Title");
-        Click("Guest");
-        Until(() => UserData.Instance.playerProfile != null, 8);
+        Guest.Login(seed, null);
         Host.Invoke(() => { UserData.Instance.SetupTopFriends(new List<NorriLix.UserInfo>()); SceneManager.LoadScene(scene); });
         Scene(scene);
         if (started) Until(() => Find<Stage>().StartTime > 0, 5);
     }
+
+    // A host command, as a player types it.
+    public static void Do(string command) => Assert.Equal("", Commands.Run(command.Split(' ')));
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 }

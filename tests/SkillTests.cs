@@ -9,8 +9,7 @@ using Xunit;
 public class SkillTests
 {
     static string Amount(string skill) => GameObject.Find(skill + "Amount").GetComponent<Text>().text;
-    static Vector2 At(float x, float y) => Camera.main.WorldToScreenPoint(new Vector3(x, y, 0));
-    static void DragSkill(string skill, float x, float y) => Commands.Drag(skill + "Button", At(0, 0), At(x, y));
+    static void DragSkill(string skill, float x, float y) => Play.Do($"drag {skill}Button {x},{y}");
     static List<SkillSelector> Placed => Object.FindObjectsOfType<SkillSelector>().ToList();
 
     [Fact]
@@ -31,7 +30,7 @@ public class SkillTests
         var obstacle = Placed.Single(p => p.GetComponent<Obstacle>());
         Assert.True(heater.IsActive);
         Assert.False(obstacle.IsActive);
-        Commands.Drag("ObstacleSkill(Clone)", At(-2, 1), At(2, 1)); // dragging selects it and moves it by velocity
+        Play.Do("drag ObstacleSkill(Clone) 2,1"); // dragging selects it and moves it by velocity
         Host.Run(0.3);
         Assert.InRange(obstacle.transform.position.x, 1.4f, 2.5f);
         Assert.True(obstacle.IsActive);

@@ -17,6 +17,7 @@ namespace Facebook.Unity
         static readonly object gate = new object();
         static readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
         static readonly Dictionary<string, string> tokenUsers = new Dictionary<string, string>();
+        static readonly HashSet<string> appUsers = new HashSet<string>(); // accounts that have logged in to the app
         static readonly List<FacebookShare> shares = new List<FacebookShare>();
         static readonly List<FacebookAppRequest> appRequests = new List<FacebookAppRequest>();
         static readonly List<FacebookAppEvent> appEvents = new List<FacebookAppEvent>();
@@ -62,6 +63,7 @@ namespace Facebook.Unity
                     {
                         string token = "EAA" + Guid.NewGuid().ToString("N");
                         tokenUsers[token] = deviceAccountId;
+                        appUsers.Add(deviceAccountId);
                         AccessToken.CurrentAccessToken = new AccessToken(deviceAccountId, token);
                         result = FacebookResult.Success(new Dictionary<string, object>
                         {
@@ -189,7 +191,7 @@ namespace Facebook.Unity
             }
         }
 
-        // The requested fields of an account; "friends" lists its registered friends, with
+        // The requested fields of an account; "friends" lists its friends who use the app (have logged in), with
         // "friends.fields(a,b)" choosing their fields (id and name when not given).
         static Dictionary<string, object> Fields(Account account, string fields, bool withFriends)
         {
@@ -213,7 +215,7 @@ namespace Facebook.Unity
                     case "friends":
                         if (withFriends)
                         {
-                            var data = account.FriendIds.Where(accounts.ContainsKey).Select(f => Fields(accounts[f], friendFields, false)).ToList();
+                            var data = account.FriendIds.Where(f => accounts.ContainsKey(f) && appUsers.Contains(f)).Select(f => Fields(accounts[f], friendFields, false)).ToList();
                             result[name] = new Dictionary<string, object> { ["data"] = data };
                         }
                         break;
@@ -277,7 +279,7 @@ namespace Facebook.Unity
 
         // ---- host side
 
-        /// <summary>Adds (or replaces) an account. Friends appear in "/me" only once registered themselves.</summary>
+        /// <summary>Adds (or replaces) an account. Friends appear in "/me" only once registered and logged in to the app.</summary>
         public static void RegisterAccount(string id, string firstName, string lastName, string email, params string[] friendIds)
         {
             if (id == null) throw new ArgumentNullException(nameof(id));
@@ -314,6 +316,7 @@ namespace Facebook.Unity
                 AccessToken.CurrentAccessToken = null;
                 accounts.Clear();
                 tokenUsers.Clear();
+                appUsers.Clear();
                 deviceAccountId = null;
                 shares.Clear();
                 appRequests.Clear();
