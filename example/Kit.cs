@@ -47,11 +47,13 @@ public static class Kit
 
     public static Image Image(string name, Transform parent) => Add<Image>(Go(name, parent, true));
 
-    // A button whose onClick calls target.method(args) as the scene's inspector wires it.
+    // A button whose onClick calls target.method(args) as the scene's inspector wires it; buttons
+    // and toggles play the click sound (ButtonSoundScript).
     public static Button Button(string name, Transform parent, UnityEngine.Object target, string method, params object[] args)
     {
         var button = Add<Button>(Go(name, parent, true));
         Text(name + "Label", button.transform, name);
+        Add<ButtonSoundScript>(button.gameObject);
         if (target != null) button.onClick.AddPersistentListener(target, method, args);
         return button;
     }
@@ -59,6 +61,7 @@ public static class Kit
     public static Toggle Toggle(string name, Transform parent, UnityEngine.Object target, string method)
     {
         var toggle = Add<Toggle>(Go(name, parent, true));
+        Add<ButtonSoundScript>(toggle.gameObject, "buttonType", ButtonSoundScript.ButtonType.TOGGLE);
         if (target != null) toggle.onValueChanged.AddPersistentListener(target, method);
         return toggle;
     }

@@ -101,6 +101,8 @@ public static class Commands
             case "facebook":
                 try { Facebook.Unity.FB.SetDeviceAccount(arg); return ""; }
                 catch (ArgumentException e) { return e.Message; }
+            case "screen": case "scene": case "audio": case "where":
+                return Scenes.Command(w); // ScenesDecor.cs
             default:
                 return $"unknown command {w[0]}";
         }

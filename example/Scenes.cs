@@ -19,6 +19,7 @@ public static partial class Scenes
         RegisterMaps();
         RegisterLevels();
         RegisterTutorialsAndGalleries();
+        Host.RegisterScene("Effects", BuildEffects); // ScenesDecor.cs
     }
 
     // The objects that live across scenes; each scene holds copies, which destroy themselves.
@@ -66,9 +67,7 @@ public static partial class Scenes
     {
         var group = Go(name, parent, true);
         var setting = Add<Setting>(group);
-        var toggle = Toggle("SoundToggle", group.transform, setting, "ToggleSound");
-        Add<ButtonSoundScript>(toggle.gameObject, "buttonType", ButtonSoundScript.ButtonType.TOGGLE);
-        Set(setting, "audioToggle", toggle);
+        Set(setting, "audioToggle", Toggle("SoundToggle", group.transform, setting, "ToggleSound"));
         Button("Logout", group.transform, setting, "Logout");
         var creditPanel = Panel("CreditPanel", parent, true);
         var credit = Add<CreditPanel>(group, "panel", creditPanel, "version", Text("Version", creditPanel));
@@ -82,12 +81,12 @@ public static partial class Scenes
         var login = Add<LoginManager>(Go("LoginManager"));
         var facebook = Button("Facebook", canvas, login, "LoginByFacebook");
         var guest = Button("Guest", canvas, login, "LoginByGuest");
-        foreach (var b in new[] { facebook, guest }) Add<ButtonSoundScript>(b.gameObject);
         var settings = Go("Settings", canvas, true);
         SettingGroup(settings.transform);
         var loading = Panel("Loading", canvas, true);
         Text("LoadingText", loading, "Loading...");
         Set(login, "loadingRectTrf", loading, "facebook", facebook, "guest", guest, "settingGroup", settings);
+        TitleDecor(canvas);
         Host.FillPlaceholders();
     }
 }

@@ -139,6 +139,7 @@ public static partial class Scenes
         var result = ResultPanel(canvas);
         Set(stage, "gearUI", gearUiObj.GetComponent<GearUI>(), "scoreTutorialUI", scoreTutorialUI);
         Set(gameManager, "cloudGenerator", cloud, "stage", stage, "score", score, "resultUI", result);
+        LevelDecor(canvas, cloudObj);
         Host.FillPlaceholders();
     }
 

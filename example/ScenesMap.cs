@@ -173,6 +173,7 @@ public static partial class Scenes
         Button("CloseGifts", giftsPanel, gifts, "Close");
 
         SettingGroup(canvas);
+        MapDecor(canvas, locator);
         Host.FillPlaceholders();
     }
 }

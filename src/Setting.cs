@@ -14,7 +14,7 @@ public class Setting : MonoBehaviour
 
     public void ToggleSound(bool isOn)
     {
-        AudioListener.volume = isOn ? 1 : 0;
+        if (isOn) AudioManager.Instance.Unmute(); else AudioManager.Instance.Mute();
     }
 
     public async void Logout()

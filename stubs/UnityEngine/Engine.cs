@@ -23,7 +23,7 @@ namespace UnityEngine
     internal static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly FrameContext context = new FrameContext();
+        internal static FrameContext context = new FrameContext();
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         internal static string activeScene = "";
         internal static string pendingScene;
@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             foreach (var root in objects.Where(o => !o.destroyed && o.transform.parent == null).ToList()) DestroyNow(root);
             objects.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear();
-            while (context.queue.TryDequeue(out _)) { }
+            context = new FrameContext(); // a new run: the last run's pending awaits never resume
             activeScene = ""; pendingScene = null; building = 0; fixedAccumulator = 0;
             fixedSteps.Clear(); frameSteps.Clear(); Physics2D.Reset();
         }
