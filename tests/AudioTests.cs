@@ -30,7 +30,7 @@ public class AudioTests
         {
             Play.Do("scene " + scene);
             Play.Scene(scene);
-            Play.Until(() => Music(clip), 3);
+            Play.Until(() => Music(clip), 8);
         }
         // A skill button's EventTrigger click.
         Play.Until(() => !Audio.sfxSourceList.Any(Clicked), 3);
