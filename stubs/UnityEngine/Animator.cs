@@ -61,7 +61,6 @@ namespace UnityEngine
         PlaceholderController Controller => runtimeAnimatorController as PlaceholderController;
 
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
@@ -74,8 +73,6 @@ namespace UnityEngine
             var length = Controller.lengths.TryGetValue(state, out var l) ? l : 1f;
             return new AnimatorStateInfo { name = state, length = length, normalizedTime = length <= 0 ? 1f : timeInState / length };
         }
-
-        public void Play(string stateName) { state = stateName; timeInState = 0; }
 
         void Enter()
         {

@@ -25,9 +25,7 @@ namespace UnityEngine
         public float time => playedAt < 0 ? 0 : pausedAfter >= 0 ? pausedAfter : Time.time - playedAt;
 
         public void Play() { playedAt = Time.time; pausedAfter = -1f; }
-        public void Stop() => playedAt = -1f;
         public void Pause() { if (isPlaying) pausedAfter = Time.time - playedAt; }
-        public void UnPause() { if (pausedAfter >= 0) { playedAt = Time.time - pausedAfter; pausedAfter = -1f; } }
 
         void IEngineComponent.OnActivate() { if (playOnAwake && enabled && playedAt < 0) Play(); }
         void IEngineComponent.OnRemove() { }

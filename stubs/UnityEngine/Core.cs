@@ -16,20 +16,16 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float realDelta)
         {
             unscaledDeltaTime = Math.Min(realDelta, 0.3333f);
             deltaTime = unscaledDeltaTime * timeScale;
             time += deltaTime;
-            realtimeSinceStartup += realDelta;
-            frameCount++;
         }
-        internal static void Reset() { time = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { time = deltaTime = unscaledDeltaTime = 0; timeScale = 1; }
     }
 
     public static class Debug
@@ -99,14 +95,10 @@ namespace UnityEngine
         }
         internal static void Reload() => values = null;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetString(string key, string value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetInt(string key, int value) => Set(key, (long)value);
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && (v is double || v is float) ? Convert.ToSingle(v) : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v is long l ? (int)l : defaultValue;
     }
 
     public class TextAsset : Object
@@ -164,7 +156,6 @@ namespace UnityEngine
             JsonConvert.PopulateObject(json, obj, settings);
             return obj;
         }
-        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, settings);
     }
 
     public enum KeyCode { None = 0, Space = 32, C = 99, X = 120, Z = 122, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Escape = 27, Return = 13 }
@@ -243,17 +234,11 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; }
         public Scene(string name) { this.name = name; }
-        public bool IsValid() => name != null;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
-        public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() => new Scene(Engine.activeScene);
         public static void LoadScene(string sceneName) => Engine.pendingScene = sceneName;
-        internal static void RaiseLoaded(Scene scene) => sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
-        internal static void Reset() => sceneLoaded = null;
     }
 }

@@ -174,7 +174,6 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner) => coroutines.ForEach(c => { if (c.owner == owner) c.done = true; });
         static void StopInactive() => coroutines.ForEach(c => { if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) c.done = true; });
 
         static void Step(Coroutine co)
@@ -281,7 +280,6 @@ namespace UnityEngine
             try { build(); }
             finally { building--; }
             foreach (var root in objects.Where(o => !before.Contains(o) && o.transform.parent == null).ToList()) Activate(root);
-            SceneManager.RaiseLoaded(new Scene(name));
         }
     }
 

@@ -59,7 +59,7 @@ namespace UnityEngine.Networking
     public class UploadHandler { internal byte[] data; }
     public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { this.data = data; } }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         // Host side: origins named in the code mapped to addresses on this machine.
         public static readonly Dictionary<string, string> origins = new Dictionary<string, string>();
@@ -69,15 +69,10 @@ namespace UnityEngine.Networking
         public string method = "GET";
         public DownloadHandler downloadHandler;
         public UploadHandler uploadHandler;
-        public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone { get; private set; }
-        public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerBuffer() };
         public void SetRequestHeader(string name, string value) => headers[name] = value;
 
@@ -95,37 +90,26 @@ namespace UnityEngine.Networking
                     if (target.StartsWith("file://"))
                     {
                         downloadHandler?.Received(File.ReadAllBytes(new Uri(target).LocalPath));
-                        responseCode = 200;
                     }
-                    else if (offline)
-                    {
-                        isNetworkError = true;
-                        error = "Cannot resolve destination host";
-                    }
-                    else
+                    else if (!offline) // offline: the host cannot be resolved, no response
                     {
                         var request = new HttpRequestMessage(new HttpMethod(method), target);
                         if (uploadHandler != null) request.Content = new ByteArrayContent(uploadHandler.data);
                         foreach (var h in headers)
                             if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value)) request.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         var response = await client.SendAsync(request);
-                        responseCode = (long)response.StatusCode;
                         downloadHandler?.Received(await response.Content.ReadAsByteArrayAsync());
-                        if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode;
                     }
                 }
                 catch (Exception e)
                 {
-                    isNetworkError = true;
-                    error = e.Message;
+                    Debug.LogWarning("UnityWebRequest: " + e.Message);
                 }
                 isDone = true;
                 op.Finish();
             });
             return op;
         }
-
-        public void Dispose() { }
     }
 
     public static class UnityWebRequestTexture
