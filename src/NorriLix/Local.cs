@@ -76,34 +76,23 @@ namespace NorriLix
             }
         }
 
-        public static T GetConfig<T>() where T : Config
+        public static T GetConfig<T>() where T : Config => Loaded<T, Config>(configs, "config");
+
+        public static T GetProfile<T>() where T : Profile => Loaded<T, Profile>(profiles, "profile");
+
+        static T Loaded<T, TBase>(Dictionary<Type, TBase> loaded, string kind) where T : TBase
         {
-            if (configs.Count == 0)
+            if (loaded.Count == 0)
             {
                 Init();
             }
 
-            Config config;
-            if (!configs.TryGetValue(typeof(T), out config))
+            TBase value;
+            if (!loaded.TryGetValue(typeof(T), out value))
             {
-                throw new InvalidOperationException($"No config {typeof(T).Name} in Resources.");
+                throw new InvalidOperationException($"No {kind} {typeof(T).Name} in Resources.");
             }
-            return (T)config;
-        }
-
-        public static T GetProfile<T>() where T : Profile
-        {
-            if (profiles.Count == 0)
-            {
-                Init();
-            }
-
-            Profile profile;
-            if (!profiles.TryGetValue(typeof(T), out profile))
-            {
-                throw new InvalidOperationException($"No profile {typeof(T).Name} in Resources.");
-            }
-            return (T)profile;
+            return (T)value;
         }
 
         /// <summary>

@@ -91,20 +91,11 @@ namespace Facebook.Unity
         public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription,
             Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback)
         {
-            FacebookResult result;
-            lock (gate)
+            FacebookResult result = AsUser(token =>
             {
-                AccessToken token = AccessToken.CurrentAccessToken;
-                if (token == null)
-                {
-                    result = FacebookResult.Failure("The user is not logged in.");
-                }
-                else
-                {
-                    shares.Add(new FacebookShare(token.UserId, toId, link, linkName, linkCaption, linkDescription, picture, mediaSource));
-                    result = FacebookResult.Success(new Dictionary<string, object> { ["postId"] = token.UserId + "_" + (++lastId) });
-                }
-            }
+                shares.Add(new FacebookShare(token.UserId, toId, link, linkName, linkCaption, linkDescription, picture, mediaSource));
+                return FacebookResult.Success(new Dictionary<string, object> { ["postId"] = token.UserId + "_" + (++lastId) });
+            });
             Later(() => callback?.Invoke(result));
         }
 
@@ -112,24 +103,25 @@ namespace Facebook.Unity
         public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,
             int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
-            FacebookResult result;
+            FacebookResult result = AsUser(token =>
+            {
+                List<string> recipients = to?.ToList()
+                    ?? (accounts.TryGetValue(token.UserId, out Account me) ? me.FriendIds.Where(accounts.ContainsKey).ToList() : new List<string>());
+                string requestId = (++lastId).ToString();
+                appRequests.Add(new FacebookAppRequest(token.UserId, requestId, message, recipients, data, title));
+                return FacebookResult.Success(new Dictionary<string, object> { ["request"] = requestId, ["to"] = recipients });
+            });
+            Later(() => callback?.Invoke(result));
+        }
+
+        // What the logged-in user does, or the SDK's failure when nobody is logged in.
+        static FacebookResult AsUser(Func<AccessToken, FacebookResult> action)
+        {
             lock (gate)
             {
                 AccessToken token = AccessToken.CurrentAccessToken;
-                if (token == null)
-                {
-                    result = FacebookResult.Failure("The user is not logged in.");
-                }
-                else
-                {
-                    List<string> recipients = to?.ToList()
-                        ?? (accounts.TryGetValue(token.UserId, out Account me) ? me.FriendIds.Where(accounts.ContainsKey).ToList() : new List<string>());
-                    string requestId = (++lastId).ToString();
-                    appRequests.Add(new FacebookAppRequest(token.UserId, requestId, message, recipients, data, title));
-                    result = FacebookResult.Success(new Dictionary<string, object> { ["request"] = requestId, ["to"] = recipients });
-                }
+                return token == null ? FacebookResult.Failure("The user is not logged in.") : action(token);
             }
-            Later(() => callback?.Invoke(result));
         }
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
