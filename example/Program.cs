@@ -73,7 +73,7 @@ public static class Commands
             case "show":
                 return $"scene: {Host.ActiveScene}\n" + string.Join("\n", Host.Texts().Where(t => t != "").Select(t => "  " + t));
             case "click":
-                return Host.Click(arg) ? "" : $"no button or toggle named {arg}";
+                return Host.Click(arg, w.Length > 2 && int.TryParse(w[2], out var n) ? n : 1) ? "" : $"no button or toggle named {arg} on screen";
             case "tap":
                 if (!(Screen(arg) is Vector2 at)) return $"no object named {arg}";
                 Host.Pointer(at, true);
@@ -123,7 +123,7 @@ public static class Commands
     // A UI drag (the element's EventTrigger) or a pointer drag over the world, in small moves.
     public static void Drag(string name, Vector2 from, Vector2 to)
     {
-        bool ui = GameObject.Find(name).GetComponent<UnityEngine.EventSystems.EventTrigger>() != null;
+        bool ui = GameObject.Find(name)?.GetComponent<UnityEngine.EventSystems.EventTrigger>() != null;
         Host.Pointer(from, true);
         if (ui) Host.Trigger(name, UnityEngine.EventSystems.EventTriggerType.BeginDrag, from);
         Host.Frame();

@@ -62,13 +62,13 @@ public static partial class Scenes
         return canvas;
     }
 
-    // Settings group: sound toggle, logout, credits.
-    static void SettingGroup(Transform parent, string name = "SettingGroup")
+    // Settings group: sound toggle, logout (once signed in), credits.
+    static void SettingGroup(Transform parent, bool logout = true)
     {
-        var group = Go(name, parent, true);
+        var group = Go("SettingGroup", parent, true);
         var setting = Add<Setting>(group);
         Set(setting, "audioToggle", Toggle("SoundToggle", group.transform, setting, "ToggleSound"));
-        Button("Logout", group.transform, setting, "Logout");
+        if (logout) Button("Logout", group.transform, setting, "Logout");
         var creditPanel = Panel("CreditPanel", parent, true);
         var credit = Add<CreditPanel>(group, "panel", creditPanel, "version", Text("Version", creditPanel));
         Button("Credits", group.transform, credit, "Open");
@@ -82,7 +82,7 @@ public static partial class Scenes
         var facebook = Button("Facebook", canvas, login, "LoginByFacebook");
         var guest = Button("Guest", canvas, login, "LoginByGuest");
         var settings = Go("Settings", canvas, true);
-        SettingGroup(settings.transform);
+        SettingGroup(settings.transform, false);
         var loading = Panel("Loading", canvas, true);
         Text("LoadingText", loading, "Loading...");
         Set(login, "loadingRectTrf", loading, "facebook", facebook, "guest", guest, "settingGroup", settings);

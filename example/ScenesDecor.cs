@@ -126,7 +126,7 @@ public static partial class Scenes
                 if (!go) return $"no object named {arg}";
                 var t = go.transform;
                 var text = $"{go.name} at {t.position}, turned {t.eulerAngles}";
-                if (t is RectTransform r) text += $", anchors x {r.anchorMin.x:F3} to {r.anchorMax.x:F3}";
+                if (t is RectTransform r) text += $", anchors x {r.anchorMin.x:F3} to {r.anchorMax.x:F3}, size {r.sizeDelta}";
                 if (go.GetComponent<Camera>() is Camera c) text += $", rect {c.rect}, size {c.orthographicSize}";
                 if (go.GetComponent<Animator>() is Animator a) text += a.enabled ? ", animator on" : ", animator off";
                 return text;

@@ -292,7 +292,9 @@ public static partial class Scenes
         var settings = Go("Settings", canvas, true);
         var view = Add<OtherButtonUIView>(settings, "rectTransformMask", Panel("SettingsMask", settings.transform),
             "sizeDeltaPos", new OtherButtonUIView.Vector2OpenAndClose { openPos = new Vector2(100, 400), closePos = new Vector2(100, 100) });
-        Set(view, "toggle", Toggle("SettingsToggle", settings.transform, view, "OnToggle"));
+        var toggle = Toggle("SettingsToggle", settings.transform, view, "OnToggle");
+        Set(toggle, "m_IsOn", false); // the settings start closed
+        Set(view, "toggle", toggle);
         Button("BackToMap", settings.transform, view, "MoveToSelectStage");
         var setting = Add<Setting>(Go("SettingGroup", settings.transform, true));
         Set(setting, "audioToggle", Toggle("SoundToggle", setting.transform, setting, "ToggleSound"));

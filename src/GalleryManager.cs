@@ -201,6 +201,7 @@ public class GalleryManager : MonoBehaviour
         // The tutorial is hidden by moving it 10000 units up rather than by deactivating it.
         tutorial.anchoredPosition = Vector2.up * 10000;
         needShowTutorial = false;
+        UserData.Instance.StampTutorialGallery(level);
     }
 
     public async void GoBack()

@@ -266,6 +266,14 @@ public class UserData : MonoBehaviour
         SaveProfile();
     }
 
+    public void StampTutorialGallery(int world)
+    {
+        if (world == 1) playerProfile.guideGalleryWorld1 = true;
+        else if (world == 2) playerProfile.guideGalleryWorld2 = true;
+        else playerProfile.guideGalleryWorld3 = true;
+        SaveProfile();
+    }
+
     public void StampTutorialCalculateScore()
     {
         playerProfile.guideCalculateScore = true;

@@ -35,6 +35,21 @@ public class DeviceTests
     }
 
     [Fact]
+    public void ObstacleHoldsTheStreamUntilDraggedAway()
+    {
+        Play.GuestAt("Level1-3");
+        Play.Do("drag ObstacleButton 3,0");
+        Play.Do("tap Cloud");
+        Play.Until(() => !GameObject.Find("Gear1"), 10);
+        Assert.True(GameObject.Find("Gear2"));
+        var resting = Object.FindObjectsOfType<Water>().Where(w => w.gameObject.activeSelf &&
+            Mathf.Abs(w.transform.position.x - 3) < 0.8f && w.transform.position.y > 0 && w.transform.position.y < 0.4f).ToList();
+        Assert.NotEmpty(resting);
+        Play.Do("drag ObstacleSkill(Clone) 6,0");
+        Play.Until(() => resting.All(w => !w.gameObject.activeSelf || w.transform.position.y < -1), 5);
+    }
+
+    [Fact]
     public void CirculatingWaterHoleFloorAndSwitchGate()
     {
         Play.GuestAt("Level2-1");

@@ -195,6 +195,7 @@ public class FacebookTests
         Fb.SignIn("1001");
         var picture = Host.Find("LocatorPicture").GetComponent<RawImage>();
         Play.Until(() => picture.texture == Social.Info.picture && Social.Info.picture.width == 100);
+        Guest.UntilShown("Tap a stage to play");
         Play.Click("SkipTutorial");
         Guest.UntilShown("Claim");
         Play.Click("Claim");

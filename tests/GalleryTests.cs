@@ -30,6 +30,17 @@ public class GalleryTests
         Assert.False(Guest.Shows(Tutorial) || GalleryManager.needShowTutorial);
         Play.Click("BackToMap");
         Play.Scene("Map1");
+
+        // A second win of stage 1: the map, and the gallery without its tutorial.
+        Host.Invoke(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Level1-1"));
+        Play.Scene("Level1-1");
+        Play.Until(() => Play.Find<Stage>().StartTime > 0, 5);
+        AutoWinThenNext();
+        Play.Scene("Map1");
+        Play.Click("Gallery");
+        Play.Scene("Gallery1");
+        Host.Frame();
+        Assert.False(Guest.Shows(Tutorial));
     }
 
     [Fact]

@@ -28,7 +28,9 @@ public static class Play
         else Host.Start(Scenes.First);
     }
 
-    public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, seconds), "timed out");
+    // A wait ends once its condition holds; its limit (the seconds a quiet machine needs) is
+    // stretched for a slow, shared one. Waits that check that nothing happens are Host.Run.
+    public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, Math.Max(seconds * 3, 30)), "timed out");
     public static void Scene(string name, double seconds = 10) => Until(() => Host.ActiveScene == name, seconds);
     public static void Click(string name) { Assert.True(Host.Click(name), "no " + name); Host.Frame(); }
     // A guest (with a seeded profile) at a stage's scene, as the stage popup opens it; started

@@ -227,14 +227,17 @@ namespace UnityEngine
                 Pump();
                 foreach (var mb in Running().Where(b => !b.started)) { mb.started = true; if (!mb.destroyed) Call(mb, "Start", null); }
 
-                fixedAccumulator += Time.deltaTime;
+                var frameDelta = Time.deltaTime;
+                fixedAccumulator += frameDelta;
                 while (fixedAccumulator >= Time.fixedDeltaTime)
                 {
                     fixedAccumulator -= Time.fixedDeltaTime;
+                    Time.deltaTime = Time.fixedDeltaTime;
                     foreach (var mb in Running()) if (!mb.destroyed) Call(mb, "FixedUpdate", null);
                     Physics2D.Step(Time.fixedDeltaTime);
                     foreach (var step in fixedSteps.ToList()) step(Time.fixedDeltaTime);
                 }
+                Time.deltaTime = frameDelta;
 
                 foreach (var mb in Running().Where(b => b.started)) if (!mb.destroyed) Call(mb, "Update", null);
 

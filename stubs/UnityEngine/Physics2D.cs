@@ -1,7 +1,10 @@
 // Stand-in for Unity's 2D physics, plain: bodies fall with gravity and move by their
 // velocity each fixed step; circle, box and polygon colliders (polygon and box by their
-// bounds) overlap; trigger and collision messages are sent for overlapping pairs; there is
-// no collision response. Layer names come from ProjectSettings/TagManager.asset.
+// bounds) overlap; trigger and collision messages are sent for overlapping pairs. A dynamic
+// body that overlaps a solid collider of a static or kinematic body (or of an object with no
+// body) is pushed out the shortest way and loses the part of its velocity that points into
+// it; dynamic bodies pass through each other. Every layer meets every layer, as ProjectSettings
+// holds no collision rule. Layer names come from ProjectSettings/TagManager.asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -168,10 +171,63 @@ namespace UnityEngine
                     if (!trigger && ra?.bodyType != RigidbodyType2D.Dynamic && rb?.bodyType != RigidbodyType2D.Dynamic) continue;
                     if (a.Overlaps(b)) now.Add((a, b));
                 }
+            foreach (var (a, b) in now)
+            {
+                if (a.isTrigger || b.isTrigger) continue;
+                Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                bool da = ra?.bodyType == RigidbodyType2D.Dynamic, db = rb?.bodyType == RigidbodyType2D.Dynamic;
+                if (da && !db) PushOut(ra, a, b);
+                else if (db && !da) PushOut(rb, b, a);
+            }
             foreach (var pair in now) Send(pair, contacts.Contains(pair) ? "Stay" : "Enter");
             foreach (var pair in contacts.Where(p => !now.Contains(p)).ToList()) Send(pair, "Exit");
             contacts.Clear();
             contacts.UnionWith(now);
+        }
+
+        // Moves the body so that its collider only touches the solid one, and stops it going in.
+        static void PushOut(Rigidbody2D body, Collider2D self, Collider2D solid)
+        {
+            var push = Penetration(self, solid);
+            if (push == Vector2.zero) return;
+            body.transform.position += (Vector3)push;
+            var normal = push.normalized;
+            float into = body.velocity.x * normal.x + body.velocity.y * normal.y;
+            if (into < 0) body.velocity -= normal * into;
+        }
+
+        // The shortest move that takes self out of other: circles by their centres, a circle and
+        // a box or polygon by the bounds' nearest point, two boxes or polygons by their bounds.
+        static Vector2 Penetration(Collider2D self, Collider2D other)
+        {
+            if (self is CircleCollider2D a && other is CircleCollider2D b)
+            {
+                var d = a.Center - b.Center;
+                float gap = a.WorldRadius + b.WorldRadius - d.magnitude;
+                return gap <= 0 ? Vector2.zero : (d.magnitude > 1e-6f ? d.normalized : Vector2.up) * gap;
+            }
+            if (other is CircleCollider2D) return -Penetration(other, self);
+            var (b0, b1) = other.Bounds();
+            if (self is CircleCollider2D c)
+            {
+                var p = c.Center;
+                float r = c.WorldRadius;
+                var nearest = new Vector2(Mathf.Clamp(p.x, b0.x, b1.x), Mathf.Clamp(p.y, b0.y, b1.y));
+                var d = p - nearest;
+                if (d.magnitude > 1e-6f) return d.magnitude >= r ? Vector2.zero : d.normalized * (r - d.magnitude);
+                return Shortest(p.x - r - b1.x, p.x + r - b0.x, p.y - r - b1.y, p.y + r - b0.y);
+            }
+            var (a0, a1) = self.Bounds();
+            return Shortest(a0.x - b1.x, a1.x - b0.x, a0.y - b1.y, a1.y - b0.y);
+        }
+
+        // Self's edges less the other's far edges, (x0 - other.x1, x1 - other.x0, y0 - other.y1,
+        // y1 - other.y0): where they overlap, the shortest of the four moves that clears them.
+        static Vector2 Shortest(float x0, float x1, float y0, float y1)
+        {
+            if (x0 >= 0 || x1 <= 0 || y0 >= 0 || y1 <= 0) return Vector2.zero;
+            var ways = new[] { new Vector2(-x0, 0), new Vector2(-x1, 0), new Vector2(0, -y0), new Vector2(0, -y1) };
+            return ways.OrderBy(w => w.magnitude).First();
         }
 
         static void Send((Collider2D a, Collider2D b) pair, string phase)
