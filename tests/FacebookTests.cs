@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using Firebase.Analytics;
 using Firebase.Database;
 using Firebase.Functions;
 using Firebase.Messaging;
@@ -15,9 +14,10 @@ using Xunit;
 // Facebook players on one database: the host's accounts 1001 Ann, 1002 Ben, 1003 Cat, all friends.
 public static class Fb
 {
-    public static void NewGame()
+    // A new device, or with the data folder of an earlier run a relaunch of the app.
+    public static void NewGame(string dataPath = null)
     {
-        Play.NewGame();
+        Play.NewGame(dataPath);
         Game.RegisterFacebookAccounts();
         StoryManager.targetData = null;
         Play.Scene("Title");
@@ -38,6 +38,8 @@ public static class Fb
         Play.Scene("Title");
     }
 
+    public static string DataPath => Application.persistentDataPath;
+    public static bool Logged(string line) { lock (Debug.logs) return Debug.logs.Contains(line); }
     public static object Db(string path) => FirebaseDatabase.DefaultInstance.RootReference.Child(path).GetValueAsync().Result.Value;
     public static string Slot(string slot, string field = "Name") => Host.Find(slot)?.transform.Find(field).GetComponent<Text>().text;
     public static bool Ranks(string a, string b) => new[] { Slot("Friend1"), Slot("Friend2") }.OrderBy(n => n).SequenceEqual(new[] { a, b });
@@ -62,14 +64,8 @@ public class FacebookTests
         Play.Do("online");
         Play.Click("Retry");
         Play.Scene("Story1");
-
-        // The app starts again with Ben still signed in: Title logs him in at Start.
-        Host.Reset();
-        Host.Start(Scenes.First);
-        Play.Scene("Title");
-        Host.Frame();
-        Assert.Null(Host.Find("Facebook"));
-        Fb.SignIn(null);
+        Guest.Press(KeyCode.Space);
+        Play.Scene("Map1");
         Fb.LogOut();
         Assert.False(FB.IsLoggedIn);
 
@@ -99,6 +95,7 @@ public class FacebookTests
         Guest.UntilShown("ส่งของขวัญสำเร็จ");
         var push = Assert.Single(FirebaseFunctions.Calls);
         Assert.Equal(("sendMessage", "1001"), (push.Name, ((Dictionary<string, object>)push.Data)["targetId"]));
+        Assert.True(Fb.Logged("Received a new message from: sendMessage")); // Ann's token is this device's
 
         // A second gift within SocialConfig's giftDelay (an hour): the wait popup, nothing sent.
         Play.Click("Map2");
@@ -156,7 +153,7 @@ public class FacebookTests
             Host.Find("ResultFriend1Name").GetComponent<Text>().text, Host.Find("ResultFriend2Name").GetComponent<Text>().text));
         Play.Click("Share");
         Play.Until(() => FB.Shares.Count == 1);
-        Assert.Equal($"I scored {score} points on STAGE 01!", FB.Shares[0].LinkDescription);
+        Assert.True(Fb.Logged($"Facebook: 1001 shared \"Water Puzzle\": I scored {score} points on STAGE 01!"));
 
         Play.Click("BackToMap"); // stage 1 newly passed: its gallery first
         Play.Scene("Gallery1");
@@ -164,9 +161,10 @@ public class FacebookTests
         Play.Scene("Map1");
         Play.Click("Invite");
         Play.Until(() => FB.AppRequests.Count == 1);
-        Assert.Equal(("Come and play with me!", "1002"), (FB.AppRequests[0].Message, FB.AppRequests[0].To[0]));
+        Assert.True(Fb.Logged("Facebook: app request from 1001 to 1002, 1003: Come and play with me!"));
         Fb.LogOut();
 
+        Fb.NewGame(Fb.DataPath); // a relaunch: the database is kept
         Fb.SignIn("1002");
         Play.Click("Stage1");
         Play.Until(() => Fb.Slot("Friend1") == "Ann");
@@ -183,9 +181,7 @@ public class FacebookTests
         Guest.UntilShown("STAGE 01");
         Play.Click("Play");
         Play.Scene("Story1");
-        Assert.Contains(new LoggedEvent("stage1", "action", "started"), FirebaseAnalytics.LoggedEvents);
-        FirebaseMessaging.DeliverMessage("friend-sender");
-        Assert.Contains("Received a new message from: friend-sender", Debug.logs);
+        Assert.True(Fb.Logged("Firebase Analytics: stage1 action=started"));
     }
 
     [Fact]
@@ -209,6 +205,27 @@ public class FacebookTests
         Assert.Equal((true, 1, 1), (player.guideUI, player.candyPiece, Local.GetProfile<DailyRewardProfile>().totalDay));
     }
 
+    [Fact]
+    public void ARelaunchSignsTheFacebookPlayerInUntilLogout()
+    {
+        Fb.NewGame();
+        Fb.SignIn("1001");
+        Guest.UntilShown("Tap a stage to play");
+        Play.Click("SkipTutorial");
+        Guest.UntilShown("Claim");
+        Play.Click("Claim");
+        Play.Until(() => UserData.Instance.playerProfile.candyPiece == 1);
+
+        Fb.NewGame(Fb.DataPath);
+        Play.Until(() => Host.ActiveScene == "Map1" && UserData.Instance.playerProfile?.candyPiece == 1);
+        Assert.Equal("1001", Social.Info.userId);
+        Fb.LogOut();
+
+        Fb.NewGame(Fb.DataPath);
+        Host.Run(3);
+        Assert.True(Host.ActiveScene == "Title" && Guest.Shows("Facebook") && !FB.IsLoggedIn);
+    }
+
     // Done when: two players on one database, switching the device's account, send and receive
     // a gift and see each other in a stage's ranking.
     [Fact]
@@ -225,6 +242,7 @@ public class FacebookTests
         Play.Until(() => Fb.Ranks("Ann", "Ben"));
         Fb.LogOut();
 
+        Fb.NewGame(Fb.DataPath); // a relaunch: the database is kept
         Fb.SignIn("1001");
         Play.Click("Gifts");
         Guest.UntilShown("Ben Ray");

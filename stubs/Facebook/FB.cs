@@ -1,10 +1,14 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): init, login with the device's
 // Facebook account (accounts the host registers), logout, the two Graph requests the game makes
 // ("/me?fields=..." and "<id>/picture?...&redirect=false"), feed share, app request and app events.
+// The device's access token and Facebook's side (the tokens issued, the accounts that have used the
+// app) are kept in facebook.json in the data folder, so a relaunch is still signed in. A share, an
+// app request and an app event are logged as one line each.
 // Callbacks run later, as the SDK's do: posted to the caller's SynchronizationContext (the player
 // loop) or, without one, on the thread pool. Only what the game's scripts call, plus a host side.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -24,6 +28,7 @@ namespace Facebook.Unity
         static string deviceAccountId;
         static long lastId;
         static volatile bool initialized;
+        static string loadedFrom;
 
         static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -55,6 +60,7 @@ namespace Facebook.Unity
                 FacebookResult result;
                 lock (gate)
                 {
+                    Load();
                     if (deviceAccountId == null)
                     {
                         result = new FacebookResult(ToJson(new Dictionary<string, object> { ["cancelled"] = true }), cancelled: true);
@@ -65,6 +71,7 @@ namespace Facebook.Unity
                         tokenUsers[token] = deviceAccountId;
                         appUsers.Add(deviceAccountId);
                         AccessToken.CurrentAccessToken = new AccessToken(deviceAccountId, token);
+                        Save();
                         result = FacebookResult.Success(new Dictionary<string, object>
                         {
                             ["access_token"] = token,
@@ -79,7 +86,12 @@ namespace Facebook.Unity
 
         public static void LogOut()
         {
-            lock (gate) AccessToken.CurrentAccessToken = null;
+            lock (gate)
+            {
+                Load();
+                AccessToken.CurrentAccessToken = null;
+                Save();
+            }
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
@@ -94,6 +106,7 @@ namespace Facebook.Unity
             FacebookResult result = AsUser(token =>
             {
                 shares.Add(new FacebookShare(token.UserId, toId, link, linkName, linkCaption, linkDescription, picture, mediaSource));
+                UnityEngine.Debug.Log($"Facebook: {token.UserId} shared \"{linkName}\": {linkDescription}");
                 return FacebookResult.Success(new Dictionary<string, object> { ["postId"] = token.UserId + "_" + (++lastId) });
             });
             Later(() => callback?.Invoke(result));
@@ -109,6 +122,7 @@ namespace Facebook.Unity
                     ?? (accounts.TryGetValue(token.UserId, out Account me) ? me.FriendIds.Where(accounts.ContainsKey).ToList() : new List<string>());
                 string requestId = (++lastId).ToString();
                 appRequests.Add(new FacebookAppRequest(token.UserId, requestId, message, recipients, data, title));
+                UnityEngine.Debug.Log($"Facebook: app request from {token.UserId} to {string.Join(", ", recipients)}: {message}");
                 return FacebookResult.Success(new Dictionary<string, object> { ["request"] = requestId, ["to"] = recipients });
             });
             Later(() => callback?.Invoke(result));
@@ -128,6 +142,7 @@ namespace Facebook.Unity
         {
             var copy = parameters == null ? null : new Dictionary<string, object>(parameters);
             lock (gate) appEvents.Add(new FacebookAppEvent(logEvent, valueToSum, copy));
+            UnityEngine.Debug.Log($"Facebook: app event {logEvent} {ToJson(copy)}");
         }
 
         // ---- the Graph requests
@@ -260,7 +275,46 @@ namespace Facebook.Unity
         internal static string UserIdOfToken(string token)
         {
             if (token == null) return null;
-            lock (gate) return tokenUsers.TryGetValue(token, out string userId) ? userId : null;
+            lock (gate)
+            {
+                Load();
+                return tokenUsers.TryGetValue(token, out string userId) ? userId : null;
+            }
+        }
+
+        static string StatePath => Path.Combine(UnityEngine.Application.persistentDataPath, "facebook.json");
+
+        // Reads the data folder's state once (again after Reset or when the folder changes).
+        internal static void Load()
+        {
+            lock (gate)
+            {
+                if (loadedFrom == StatePath) return;
+                loadedFrom = StatePath;
+                tokenUsers.Clear();
+                appUsers.Clear();
+                AccessToken.CurrentAccessToken = null;
+                if (!File.Exists(StatePath)) return;
+                var state = JsonSerializer.Deserialize<State>(File.ReadAllText(StatePath));
+                foreach (var pair in state.Tokens) tokenUsers[pair.Key] = pair.Value;
+                appUsers.UnionWith(state.AppUsers);
+                if (state.Token != null && tokenUsers.TryGetValue(state.Token, out string userId))
+                    AccessToken.CurrentAccessToken = new AccessToken(userId, state.Token);
+            }
+        }
+
+        static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(StatePath));
+            var state = new State { Token = AccessToken.CurrentAccessToken?.TokenString, Tokens = new Dictionary<string, string>(tokenUsers), AppUsers = appUsers.ToList() };
+            File.WriteAllText(StatePath, JsonSerializer.Serialize(state));
+        }
+
+        sealed class State
+        {
+            public string Token { get; set; }
+            public Dictionary<string, string> Tokens { get; set; } = new Dictionary<string, string>();
+            public List<string> AppUsers { get; set; } = new List<string>();
         }
 
         sealed class Account
@@ -299,12 +353,14 @@ namespace Facebook.Unity
             }
         }
 
-        /// <summary>Back to the start: not initialized, logged out, no accounts, nothing recorded.</summary>
+        /// <summary>Back to the start: not initialized, no accounts, nothing recorded; the data folder's
+        /// state is read again on next use.</summary>
         public static void Reset()
         {
             lock (gate)
             {
                 initialized = false;
+                loadedFrom = null;
                 AccessToken.CurrentAccessToken = null;
                 accounts.Clear();
                 tokenUsers.Clear();

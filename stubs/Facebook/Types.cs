@@ -57,8 +57,14 @@ namespace Facebook.Unity
             TokenString = tokenString;
         }
 
-        /// <summary>The logged-in user's token, or null when nobody is logged in.</summary>
-        public static AccessToken CurrentAccessToken { get; internal set; }
+        static AccessToken current;
+
+        /// <summary>The logged-in user's token, or null when nobody is logged in; kept on the device.</summary>
+        public static AccessToken CurrentAccessToken
+        {
+            get { FB.Load(); return current; }
+            internal set => current = value;
+        }
 
         public string UserId { get; }
         public string TokenString { get; }

@@ -1,5 +1,5 @@
 // Stand-in for the Firebase Analytics SDK (Firebase.Analytics): logged events are recorded for the
-// host. Only what the game's scripts call, plus a host side.
+// host and logged as one line each. Only what the game's scripts call, plus a host side.
 using System.Collections.Generic;
 
 namespace Firebase.Analytics
@@ -17,6 +17,7 @@ namespace Firebase.Analytics
         static void Record(LoggedEvent loggedEvent)
         {
             lock (gate) events.Add(loggedEvent);
+            UnityEngine.Debug.Log($"Firebase Analytics: {loggedEvent.Name}" + (loggedEvent.ParameterName == null ? "" : $" {loggedEvent.ParameterName}={loggedEvent.ParameterValue}"));
         }
 
         // host side: every event so far, oldest first.

@@ -1,5 +1,6 @@
-// Stand-in for the Firebase Realtime Database SDK (Firebase.Database): one in-memory JSON tree per
-// process. Only the members the game's scripts call, plus a host-side Reset for tests.
+// Stand-in for the Firebase Realtime Database SDK (Firebase.Database): one JSON tree, kept in
+// firebase-database.json in the data folder, so a relaunch finds the same users, scores, saves and
+// gifts. Only the members the game's scripts call, plus a host-side Reset for tests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,7 +21,7 @@ namespace Firebase.Database
 
         public DatabaseReference RootReference => new DatabaseReference(new string[0]);
 
-        // host side: empties the tree (tests).
+        // host side: forgets the tree in memory; the data folder's file is read again on next use (tests).
         public static void Reset() => DatabaseTree.Reset();
     }
 
@@ -154,7 +155,7 @@ namespace Firebase.Database
     }
 
     /// <summary>
-    /// The process's tree. Stored nodes are SortedDictionary (children by Firebase key order, never
+    /// The data folder's tree. Stored nodes are SortedDictionary (children by Firebase key order, never
     /// empty) or long/double/string/bool. Reads hand out ordered Dictionary copies.
     /// </summary>
     internal static class DatabaseTree
@@ -162,10 +163,34 @@ namespace Firebase.Database
         static readonly object gate = new object();
         static object root;
         static long lastPushTime;
+        static string loadedFrom;
 
         internal static void Reset()
         {
-            lock (gate) root = null;
+            lock (gate) root = loadedFrom = null;
+        }
+
+        static string StatePath => Path.Combine(UnityEngine.Application.persistentDataPath, "firebase-database.json");
+
+        // Every access starts here: the data folder's tree, read once (again after Reset or when the folder changes).
+        static void Load()
+        {
+            if (loadedFrom == StatePath) return;
+            loadedFrom = StatePath;
+            root = null;
+            if (!File.Exists(StatePath)) return;
+            using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(StatePath))) root = FromJson(document.RootElement, Now());
+        }
+
+        static void Store(Func<object> write)
+        {
+            lock (gate)
+            {
+                Load();
+                root = write();
+                Directory.CreateDirectory(Path.GetDirectoryName(StatePath));
+                File.WriteAllText(StatePath, ToJson(Copy(root)));
+            }
         }
 
         internal static string[] SplitPath(string path)
@@ -179,7 +204,7 @@ namespace Firebase.Database
         internal static void Set(string[] path, object value)
         {
             object node = FromValue(value, Now());
-            lock (gate) root = SetIn(root, path, 0, node);
+            Store(() => SetIn(root, path, 0, node));
         }
 
         internal static void SetJson(string[] path, string json)
@@ -189,7 +214,7 @@ namespace Firebase.Database
             {
                 node = FromJson(document.RootElement, Now());
             }
-            lock (gate) root = SetIn(root, path, 0, node);
+            Store(() => SetIn(root, path, 0, node));
         }
 
         internal static void Update(string[] path, IDictionary<string, object> update)
@@ -198,10 +223,11 @@ namespace Firebase.Database
             long now = Now();
             // Every value is converted first, so a bad value writes nothing.
             var writes = update.Select(u => (path.Concat(SplitPath(u.Key)).ToArray(), FromValue(u.Value, now))).ToList();
-            lock (gate)
+            Store(() =>
             {
                 foreach (var (fullPath, node) in writes) root = SetIn(root, fullPath, 0, node);
-            }
+                return root;
+            });
         }
 
         static object SetIn(object current, string[] path, int index, object node)
@@ -345,13 +371,18 @@ namespace Firebase.Database
 
         internal static object Read(string[] path)
         {
-            lock (gate) return Copy(Find(path));
+            lock (gate)
+            {
+                Load();
+                return Copy(Find(path));
+            }
         }
 
         internal static object ReadQuery(Query query)
         {
             lock (gate)
             {
+                Load();
                 if (!(Find(query.path) is SortedDictionary<string, object> children)) return null;
                 IEnumerable<KeyValuePair<string, object>> selected = children;
                 if (query.hasEqualTo)

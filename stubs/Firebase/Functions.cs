@@ -1,7 +1,11 @@
 // Stand-in for the Firebase Cloud Functions SDK (Firebase.Functions): a callable records each call for
-// the host and completes. Only what the game's scripts call, plus a host side.
+// the host and completes; the game's one function, sendMessage, does its work here. Only what the
+// game's scripts call, plus a host side.
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Firebase.Database;
+using Firebase.Messaging;
 
 namespace Firebase.Functions
 {
@@ -41,7 +45,26 @@ namespace Firebase.Functions
         public Task CallAsync(object data)
         {
             FirebaseFunctions.Record(new CallableCall(name, data));
-            return Task.CompletedTask;
+            try
+            {
+                if (name == "sendMessage") SendMessage((IDictionary<string, object>)data);
+                return Task.CompletedTask;
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(e);
+            }
+        }
+
+        // The target's social id on its network (what the game writes at "<network>/<socialId>")
+        // names its user, whose regToken is the device to notify; this device's token gets the
+        // message (title, body) through FirebaseMessaging.
+        void SendMessage(IDictionary<string, object> data)
+        {
+            var root = FirebaseDatabase.DefaultInstance.RootReference;
+            var user = root.Child($"{data["network"]}/{data["targetId"]}").GetValueAsync().Result.Value;
+            var token = user == null ? null : root.Child($"UserInfo/{user}/regToken").GetValueAsync().Result.Value;
+            if (token is string t && t == FirebaseMessaging.DeviceToken) FirebaseMessaging.DeliverMessage(name, $"{data["title"]}", $"{data["body"]}");
         }
     }
 

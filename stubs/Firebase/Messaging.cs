@@ -1,6 +1,7 @@
 // Stand-in for the Firebase Cloud Messaging SDK (Firebase.Messaging): a new TokenReceived subscriber
-// is handed this device's token at once; the host can deliver a message. Only what the game's scripts
-// call, plus a host side.
+// is handed this device's token at once; a message the sendMessage function sends to this device's
+// token is logged as the phone's notification and handed to MessageReceived. Only what the game's
+// scripts call, plus a host side.
 using System;
 
 namespace Firebase.Messaging
@@ -33,9 +34,10 @@ namespace Firebase.Messaging
         // host side: this device's registration token, fixed for the process.
         public static string DeviceToken { get; } = "device-token-" + Guid.NewGuid().ToString("N");
 
-        // host side: delivers a message to the MessageReceived subscribers.
-        public static void DeliverMessage(string from)
+        // A message for this device: the notification, then the MessageReceived subscribers.
+        internal static void DeliverMessage(string from, string title, string body)
         {
+            UnityEngine.Debug.Log($"Firebase Messaging: notification \"{title}\": {body}");
             EventHandler<MessageReceivedEventArgs> handlers;
             lock (gate) handlers = messageReceived;
             handlers?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage(from)));
