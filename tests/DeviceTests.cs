@@ -52,8 +52,7 @@ public class DeviceTests
     [Fact]
     public void CirculatingWaterHoleFloorAndSwitchGate()
     {
-        Play.GuestAt("Level2-1");
-        Play.Do("tap Cloud");
+        Play.GuestAt("Level2-1"); // no rain: the stage is not won while the drops fall
         var floating = Drop(6, 3);
         Play.Until(() => floating.gameObject.layer == LayerMask.NameToLayer("FloatWater"), 3);
         var inHole = Drop(7.5f, 0);

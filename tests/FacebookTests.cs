@@ -19,7 +19,6 @@ public static class Fb
     {
         Play.NewGame(dataPath);
         Game.RegisterFacebookAccounts();
-        StoryManager.targetData = null;
         Play.Scene("Title");
     }
 

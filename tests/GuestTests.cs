@@ -11,7 +11,6 @@ public static class Guest
     public static void Login(Action<PlayerProfile, StageProfile> seed = null, string scene = "Map1", string dataPath = null)
     {
         Play.NewGame(dataPath);
-        StoryManager.targetData = null; // a new run starts without a story target
         Play.Scene("Title");
         if (seed != null)
         {

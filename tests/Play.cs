@@ -24,13 +24,24 @@ public static class Play
         Firebase.Analytics.FirebaseAnalytics.Reset();
         Facebook.Unity.FB.Reset();
         Debug.echo = false;
-        if (!booted) { Game.Boot(); booted = true; }
+        // The game's static fields start over, as in a new process.
+        GalleryManager.animationLevel = -1;
+        GalleryManager.needShowTutorial = false;
+        StoryManager.targetData = null;
+        if (!booted)
+        {
+            // xunit runs the frames on a thread-pool thread that sleeps between them; the game's
+            // Task.Delay timers need free pool threads to fire on time on a two-core machine.
+            System.Threading.ThreadPool.SetMinThreads(Math.Max(Environment.ProcessorCount, 8), Math.Max(Environment.ProcessorCount, 8));
+            Game.Boot();
+            booted = true;
+        }
         else Host.Start(Scenes.First);
     }
 
     // A wait ends once its condition holds; its limit (the seconds a quiet machine needs) is
     // stretched for a slow, shared one. Waits that check that nothing happens are Host.Run.
-    public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, Math.Max(seconds * 3, 30)), "timed out");
+    public static void Until(Func<bool> condition, double seconds = 10) => Assert.True(Host.RunUntil(condition, Math.Max(seconds * 3, 30)), "timed out in " + Host.ActiveScene);
     public static void Scene(string name, double seconds = 10) => Until(() => Host.ActiveScene == name, seconds);
     public static void Click(string name) { Assert.True(Host.Click(name), "no " + name); Host.Frame(); }
     // A guest (with a seeded profile) at a stage's scene, as the stage popup opens it; started
