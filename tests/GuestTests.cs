@@ -40,11 +40,7 @@ public static class Guest
     public static bool Shows(string text) => Host.Texts().Contains(text);
     public static void UntilShown(string text) => Play.Until(() => Shows(text));
 
-    public static void Press(KeyCode key)
-    {
-        Host.Key(key, true); Host.Frame();
-        Host.Key(key, false); Host.Frame();
-    }
+    public static void Press(KeyCode key) => Play.Do("key " + key); // the host's key command
 }
 
 public class GuestTests

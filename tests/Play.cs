@@ -32,7 +32,8 @@ public static class Play
         {
             // xunit runs the frames on a thread-pool thread that sleeps between them; the game's
             // Task.Delay timers need free pool threads to fire on time on a two-core machine.
-            System.Threading.ThreadPool.SetMinThreads(Math.Max(Environment.ProcessorCount, 8), Math.Max(Environment.ProcessorCount, 8));
+            int threads = Math.Max(Environment.ProcessorCount, 8);
+            System.Threading.ThreadPool.SetMinThreads(threads, threads);
             Game.Boot();
             booted = true;
         }

@@ -182,12 +182,12 @@ namespace Firebase.Database
             using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(StatePath))) root = FromJson(document.RootElement, Now());
         }
 
-        static void Store(Func<object> write)
+        static void Store(Action write)
         {
             lock (gate)
             {
                 Load();
-                root = write();
+                write();
                 Directory.CreateDirectory(Path.GetDirectoryName(StatePath));
                 File.WriteAllText(StatePath, ToJson(Copy(root)));
             }
@@ -204,7 +204,7 @@ namespace Firebase.Database
         internal static void Set(string[] path, object value)
         {
             object node = FromValue(value, Now());
-            Store(() => SetIn(root, path, 0, node));
+            Store(() => root = SetIn(root, path, 0, node));
         }
 
         internal static void SetJson(string[] path, string json)
@@ -214,7 +214,7 @@ namespace Firebase.Database
             {
                 node = FromJson(document.RootElement, Now());
             }
-            Store(() => SetIn(root, path, 0, node));
+            Store(() => root = SetIn(root, path, 0, node));
         }
 
         internal static void Update(string[] path, IDictionary<string, object> update)
@@ -226,7 +226,6 @@ namespace Firebase.Database
             Store(() =>
             {
                 foreach (var (fullPath, node) in writes) root = SetIn(root, fullPath, 0, node);
-                return root;
             });
         }
 

@@ -169,16 +169,13 @@ namespace UnityEngine
                     if (ra == null && rb == null || ra != null && ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && ra?.bodyType != RigidbodyType2D.Dynamic && rb?.bodyType != RigidbodyType2D.Dynamic) continue;
-                    if (a.Overlaps(b)) now.Add((a, b));
+                    if (!a.Overlaps(b)) continue;
+                    now.Add((a, b));
+                    if (trigger) continue;
+                    bool da = ra?.bodyType == RigidbodyType2D.Dynamic, db = rb?.bodyType == RigidbodyType2D.Dynamic;
+                    if (da && !db) PushOut(ra, a, b);
+                    else if (db && !da) PushOut(rb, b, a);
                 }
-            foreach (var (a, b) in now)
-            {
-                if (a.isTrigger || b.isTrigger) continue;
-                Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                bool da = ra?.bodyType == RigidbodyType2D.Dynamic, db = rb?.bodyType == RigidbodyType2D.Dynamic;
-                if (da && !db) PushOut(ra, a, b);
-                else if (db && !da) PushOut(rb, b, a);
-            }
             foreach (var pair in now) Send(pair, contacts.Contains(pair) ? "Stay" : "Enter");
             foreach (var pair in contacts.Where(p => !now.Contains(p)).ToList()) Send(pair, "Exit");
             contacts.Clear();
