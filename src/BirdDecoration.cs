@@ -18,6 +18,7 @@ public class BirdDecoration : MonoBehaviour
     [SerializeField] private float maxDelay;
 
     private bool working;
+    private int loop;
 
     private void OnEnable()
     {
@@ -32,15 +33,16 @@ public class BirdDecoration : MonoBehaviour
     private async void StartLoop()
     {
         working = true;
+        var current = ++loop;
 
         float step = 0;
         // The bird rests at the target between flights.
         birdTrf.position = posTarget.position;
-        while (working)
+        while (working && current == loop)
         {
             await Task.Delay((int)(Random.Range(minDelay, maxDelay) * 1000));
             
-            while (working && step < 1)
+            while (working && current == loop && step < 1)
             {
                 step += Time.deltaTime / secFly;
                 birdTrf.position = Vector3.Lerp(posStart.position, posTarget.position, step);

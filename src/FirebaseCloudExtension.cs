@@ -12,6 +12,7 @@ using Firebase.Database;
 
 
 using NorriLix;
+using Social = NorriLix.Social;
 
 /// <summary>
 /// Static helpers for push tokens, per-stage best scores, friend ranking and gift notifications;
@@ -121,9 +122,8 @@ public class FirebaseCloudExtension
             if(scoreResp.succeeded)
             {
                 DataSnapshot scoreSnapshot = scoreResp.payload != null ? (DataSnapshot) scoreResp.payload : null;
-                // Parsed as Int32, unlike the double written by SubmitStageRanking, so a stored
-                // fractional score would throw here.
-                score = System.Int32.Parse(scoreSnapshot != null ? (scoreSnapshot.Value ?? "0").ToString(): "0");
+                // Parsed as the double SubmitStageRanking writes; a fractional part is dropped.
+                score = (int)System.Double.Parse(scoreSnapshot != null ? (scoreSnapshot.Value ?? "0").ToString(): "0");
             }
 
             return new UserInfo 

@@ -159,7 +159,7 @@ public class GalleryManager : MonoBehaviour
         await WaitAnimationEnded(jigsawAnim, "GalleryPic");
         doors.ForEach(d => d.SetTrigger(open));
         await Task.Delay(3000);
-        maskWaterAnim.SetTrigger(open);
+        maskWaterAnim?.SetTrigger(open);
 
     }
 

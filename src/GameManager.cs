@@ -127,6 +127,7 @@ public class GameManager : MonoBehaviour
         }
         if (selector == null)
         {
+            currentSkillActive = null;
             return;
         }
         selector.Active();

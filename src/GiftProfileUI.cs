@@ -2,6 +2,7 @@ using System.Linq;
 using NorriLix;
 using UnityEngine;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class GiftProfileUI : MonoBehaviour
 {
@@ -38,7 +39,7 @@ public class GiftProfileUI : MonoBehaviour
         Debug.Log($"After WaitingToLoadPicture {userInfo?.firstName}");
         if (userInfo != null)
         {
-            img.texture = info.picture;
+            img.texture = userInfo.picture;
         }
     }
 

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using NorriLix;
 using UnityEngine;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class GiftsPanel : MonoBehaviour
 {
@@ -65,7 +67,7 @@ public class GiftsPanel : MonoBehaviour
 
 
             loadingPanel.anchoredPosition = Vector2.zero;
-            Social.Info.gifts.ForEach(async data =>
+            await System.Threading.Tasks.Task.WhenAll(Social.Info.gifts.Select(async data =>
             {
                 var result = await Social.AcceptGift(data.requestId);
                 if (result)
@@ -73,7 +75,7 @@ public class GiftsPanel : MonoBehaviour
                     var payload = data.payload.Split('=');
                     UserData.Instance.GetCandyPiece(int.Parse(payload[1]));
                 }
-            });
+            }));
             gifts.ForEach(gift =>
             {
                 Destroy(gift.gameObject);

@@ -15,8 +15,8 @@ public class LiquidGenarate : MonoBehaviour {
             // [-1, 1].
             float posx = Random.Range(-1f, 1f) * _width / 2;
             float posy = Random.Range(-1f, 1f) * _height / 2;
-            newLiquid.transform.localPosition = new Vector3(posx, posy, 0f);
             newLiquid.transform.parent = transform;
+            newLiquid.transform.localPosition = new Vector3(posx, posy, 0f);
         }
     }
 }

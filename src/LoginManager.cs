@@ -4,6 +4,7 @@ using NorriLix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class LoginManager : MonoBehaviour
 {

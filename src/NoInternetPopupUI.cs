@@ -2,6 +2,7 @@ using System;
 using NorriLix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Social = NorriLix.Social;
 
 public class NoInternetPopupUI : MonoBehaviour
 {

@@ -40,9 +40,9 @@ public class PopupUI : MonoBehaviour
     {
         var time = new TimeSpan(0, 0, delay);
         var timeText = "";
-        if (time.Hours > 0)
+        if (time.TotalHours >= 1)
         {
-            timeText = $"{time.Hours} ชั่วโมง";
+            timeText = $"{(int)time.TotalHours} ชั่วโมง";
         }
         else if (time.Minutes > 0)
         {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class ResultUI : MonoBehaviour
 {
@@ -104,6 +105,8 @@ public class ResultUI : MonoBehaviour
     /// </summary>
     public async void SetScore(int score, bool bonus, int star)
     {
+        // Stored first, so Share during the count posts this run's score.
+        this.score = score;
         step = 0;
         while (!destroy && step <= 1)
         {
@@ -125,13 +128,13 @@ public class ResultUI : MonoBehaviour
             await WaitAnimationEnded(starAnim, $"Get{star}StarAnim");
         }
 
-        // These run even after destroy, since they are not guarded.
+        if (destroy)
+        {
+            return;
+        }
         bonusAnim.gameObject.SetActive(bonus);
         bonusAnim.SetTrigger(skipAnim ? "idle" : "play");
         skipFilterBtn.gameObject.SetActive(false);
-
-        // Stored only at the end, so Share before the count finishes posts the old score.
-        this.score = score;
     }
 
     /// <summary>

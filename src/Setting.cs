@@ -3,6 +3,7 @@ using NorriLix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class Setting : MonoBehaviour
 {

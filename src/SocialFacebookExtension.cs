@@ -10,12 +10,13 @@ public class SocialFacebookExtension
 
     public static Task<bool> PostScore(string stage, int score)
     {
+        var task = CreateAwaitingTask();
         Post("score", stage, score,
         (IShareResult result) =>
         {
             HandleShareResult(result);
         });
-        return CreateAwaitingTask();
+        return task;
     }
 
     private static void Post(string id, string stage, int score, FacebookDelegate<IShareResult> callback)
@@ -24,6 +25,7 @@ public class SocialFacebookExtension
         var defObj = GetShareObject("default");
         if (shareObj == null)
         {
+            success = false;
             return;
         }
         var desc = string.IsNullOrEmpty(shareObj.description) ? defObj.description : shareObj.description;

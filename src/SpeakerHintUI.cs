@@ -76,8 +76,8 @@ public class SpeakerHintUI : MonoBehaviour
     
     private void UpdateDot(int index)
     {
-        // Switches off the previously active dot. Index must be within dots.
-        dots[currentIndexHint].SetDot(DotSpeakerHint.Status.Inactive);
+        // The previously shown dot stays lit while its hint is unlocked. Index must be within dots.
+        dots[currentIndexHint].SetDot(currentIndexHint < currentStepUnlocked ? DotSpeakerHint.Status.Active : DotSpeakerHint.Status.Inactive);
         dots[index].SetDot(DotSpeakerHint.Status.Active);        
         currentIndexHint = index;
     }

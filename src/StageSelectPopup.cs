@@ -6,6 +6,7 @@ using NorriLix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class StageSelectPopup : MonoBehaviour
 {
@@ -157,7 +158,10 @@ public class StageSelectPopup : MonoBehaviour
         open = false;
         anim.SetTrigger("close");
         await Task.Delay(500);
-        panel.anchoredPosition = Vector2.up * 10000;
+        if (!open)
+        {
+            panel.anchoredPosition = Vector2.up * 10000;
+        }
     }
 
     public async void GoToStage()

@@ -18,7 +18,8 @@ public class TimeExtension
     {
         // Polls once a second, so the result can come up to a second after the response arrives.
         // The response must be JSON holding a numeric "timestamp" field.
-        UnityWebRequestAsyncOperation getTimestamp = UnityWebRequest.Get("https://functions.example/timestamp").SendWebRequest();
+        using UnityWebRequest request = UnityWebRequest.Get("https://functions.example/timestamp");
+        UnityWebRequestAsyncOperation getTimestamp = request.SendWebRequest();
 
         while (!getTimestamp.isDone)
         {

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using NorriLix;
 using UnityEngine;
 using UnityEngine.UI;
+using Social = NorriLix.Social;
 
 public class UserProfileUI : MonoBehaviour
 {
@@ -29,7 +30,7 @@ public class UserProfileUI : MonoBehaviour
             info = user;
             this.rank.text = $"{rank}";
             name.text = user.firstName;
-            score.text = $"{user.score.ToString("##,#")}";
+            score.text = $"{user.score.ToString("#,##0")}";
             if (Social.Info.network != "Facebook")
             {
                 profile.texture = defaultImg;
@@ -38,7 +39,7 @@ public class UserProfileUI : MonoBehaviour
             {
                 profile.texture = defaultImg;
                 WaitingToLoadPicture();
-                profile.texture = user.picture;
+                profile.texture = user.picture.width == 0 ? defaultImg : user.picture;
             }
             switch (rank)
             {

@@ -40,6 +40,7 @@ public static class Fb
     public static string DataPath => Application.persistentDataPath;
     public static bool Logged(string line) { lock (Debug.logs) return Debug.logs.Contains(line); }
     public static object Db(string path) => FirebaseDatabase.DefaultInstance.RootReference.Child(path).GetValueAsync().Result.Value;
+    public static void SetDb(string path, object value) => FirebaseDatabase.DefaultInstance.RootReference.Child(path).SetValueAsync(value).Wait();
     public static string Slot(string slot, string field = "Name") => Host.Find(slot)?.transform.Find(field).GetComponent<Text>().text;
     public static bool Ranks(string a, string b) => new[] { Slot("Friend1"), Slot("Friend2") }.OrderBy(n => n).SequenceEqual(new[] { a, b });
 }
@@ -145,13 +146,13 @@ public class FacebookTests
         Play.Click("AutoWin");
         Play.Until(() => Host.Find("SkipBonus") || GameManager.Instance.resultUI.opened);
         Host.Click("SkipBonus");
-        Play.Until(() => GameManager.Instance.resultUI.opened && !Host.Find("Skip"), 15);
+        Play.Until(() => GameManager.Instance.resultUI.opened, 15);
+        Play.Click("Share"); // while the score still counts up
+        Play.Until(() => !Host.Find("Skip") && FB.Shares.Count == 1, 15);
         var score = Local.GetProfile<StageProfile>().stages.Single(s => s.stage == 1).score;
         Assert.Equal(score, Convert.ToInt32(Fb.Db($"Score/Stage-1/{Cloud.UserId}")));
         Assert.Equal(("1", "Ann", "Ben"), (Host.Find("ResultPlayerRank").GetComponent<Text>().text,
             Host.Find("ResultFriend1Name").GetComponent<Text>().text, Host.Find("ResultFriend2Name").GetComponent<Text>().text));
-        Play.Click("Share");
-        Play.Until(() => FB.Shares.Count == 1);
         Assert.True(Fb.Logged($"Facebook: 1001 shared \"Water Puzzle\": I scored {score} points on STAGE 01!"));
 
         Play.Click("BackToMap"); // stage 1 newly passed: its gallery first
@@ -164,6 +165,7 @@ public class FacebookTests
         Fb.LogOut();
 
         Fb.NewGame(Fb.DataPath); // a relaunch: the database is kept
+        Fb.SetDb($"Score/Stage-1/{Fb.Db("Facebook/1001")}", score + 0.5); // a best score stored with a fraction
         Fb.SignIn("1002");
         Play.Click("Stage1");
         Play.Until(() => Fb.Slot("Friend1") == "Ann");
@@ -209,6 +211,8 @@ public class FacebookTests
     {
         Fb.NewGame();
         Fb.SignIn("1001");
+        var user = $"UserInfo/{Cloud.UserId}/";
+        var (created, updated) = (Fb.Db(user + "createdAt"), Fb.Db(user + "updatedAt"));
         Guest.UntilShown("Tap a stage to play");
         Play.Click("SkipTutorial");
         Guest.UntilShown("Claim");
@@ -218,6 +222,8 @@ public class FacebookTests
         Fb.NewGame(Fb.DataPath);
         Play.Until(() => Host.ActiveScene == "Map1" && UserData.Instance.playerProfile?.candyPiece == 1);
         Assert.Equal("1001", Social.Info.userId);
+        Assert.Equal(created, Fb.Db(user + "createdAt")); // the profile submitted again keeps its first date
+        Assert.NotEqual(updated, Fb.Db(user + "updatedAt"));
         Fb.LogOut();
 
         Fb.NewGame(Fb.DataPath);
@@ -242,11 +248,14 @@ public class FacebookTests
         Fb.LogOut();
 
         Fb.NewGame(Fb.DataPath); // a relaunch: the database is kept
+        Fb.SetDb($"Gift/{Fb.Db("Facebook/1001")}/stranger", new Dictionary<string, object> { ["sender"] = "stranger", ["first_name"] = "Dan",
+            ["last_name"] = "Fox", ["payload"] = "pieceCandy=1", ["accept_status"] = "N", ["createdAt"] = 1L }); // not among Ann's friends
         Fb.SignIn("1001");
         Play.Click("Gifts");
         Guest.UntilShown("Ben Ray");
+        Assert.True(Guest.Shows("Dan Fox"));
         Play.Click("AcceptAll");
-        Play.Until(() => !Guest.Shows("Ben Ray") && UserData.Instance.playerProfile.candyPiece == 1);
+        Play.Until(() => !Guest.Shows("Ben Ray") && !Guest.Shows("Dan Fox") && UserData.Instance.playerProfile.candyPiece == 2);
         Play.Click("Stage1");
         Play.Until(() => Fb.Ranks("Ann", "Ben"));
     }

@@ -77,20 +77,23 @@ namespace NorriLix
 
         public Task<bool> PostRecommend()
         {
+            var task = CreateAwaitingTask();
             Post("recommend", 0, result => { HandleShareResult(result); });
-            return CreateAwaitingTask();
+            return task;
         }
 
         public Task<bool> PostScore(int score)
         {
+            var task = CreateAwaitingTask();
             Post("score", score, result => { HandleShareResult(result); });
-            return CreateAwaitingTask();
+            return task;
         }
 
         public Task<bool> PostAchievement(string id)
         {
+            var task = CreateAwaitingTask();
             Post(id, 0, result => { HandleShareResult(result); });
-            return CreateAwaitingTask();
+            return task;
         }
 
         private void Post(string id, int score, FacebookDelegate<IShareResult> callback)
@@ -98,10 +101,11 @@ namespace NorriLix
             var customObject = GetShareObject(id);
             var defaultObject = GetShareObject("default");
 
-            // When no share object matches the id, nothing is posted. SingleOrDefault throws if
-            // two objects share an id.
+            // When no share object matches the id, nothing is posted and the post fails.
+            // SingleOrDefault throws if two objects share an id.
             if (customObject == null)
             {
+                success = false;
                 return;
             }
 
@@ -240,7 +244,7 @@ namespace NorriLix
 
                 if (data["url"] != null)
                 {
-                    UnityWebRequest pictureLoader = UnityWebRequestTexture.GetTexture((string)data["url"]);
+                    using UnityWebRequest pictureLoader = UnityWebRequestTexture.GetTexture((string)data["url"]);
                     pictureLoader.SendWebRequest();
 
                     while (!pictureLoader.isDone)
@@ -249,6 +253,10 @@ namespace NorriLix
                     }
 
                     Texture2D source = ((DownloadHandlerTexture)pictureLoader.downloadHandler).texture;
+                    if (source == null)
+                    {
+                        return;
+                    }
                     // Resizing and copying into the caller's texture lets existing references show
                     // the downloaded image.
                     picture.Resize (source.width, source.height);
@@ -270,6 +278,7 @@ namespace NorriLix
                 if (result.Cancelled || !string.IsNullOrEmpty(result.Error)) 
                 {
                     success = false;
+                    return;
                 }
 
                 JObject json = JsonConvert.DeserializeObject<JObject>(result.RawResult);

@@ -62,11 +62,12 @@ namespace NorriLix
                 await Task.Delay(1000);
             }
 
-            Debug.Log($"submit user response: {JsonConvert.DeserializeObject<dynamic>(submitUser.webRequest.downloadHandler.text)}");
+            var submitResult = JsonConvert.DeserializeObject<JObject>(submitUser.webRequest.downloadHandler.text);
+            Debug.Log($"submit user response: {submitResult}");
 
             return new AgentResponse
             {
-                succeeded = true,
+                succeeded = submitResult != null && submitResult["error"] == null,
                 payload = userKey
             };
 
@@ -138,7 +139,7 @@ namespace NorriLix
 
             Debug.Log($"save profile response: {result}");
 
-            if (result["error"] == null)
+            if (result != null && result["error"] == null)
                 return true;
 
             return false;
@@ -161,7 +162,7 @@ namespace NorriLix
             {
                 Local.ProfileKatsu.Objects.ForEach(p =>
                 {
-                    p.Init(response[p.GetType().Name].ToString());
+                    if (response[p.GetType().Name] != null) p.Init(response[p.GetType().Name].ToString());
                 });
             }
             else
@@ -187,7 +188,7 @@ namespace NorriLix
 
 
 
-            var sort = JsonConvert.DeserializeObject<JObject>(getTopWorld.webRequest.downloadHandler.text).AsJEnumerable().OrderByDescending(item =>
+            var sort = (JsonConvert.DeserializeObject<JObject>(getTopWorld.webRequest.downloadHandler.text) ?? new JObject()).AsJEnumerable().OrderByDescending(item =>
             {
                 return item.First["score"];
             });

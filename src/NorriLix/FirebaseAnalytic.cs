@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Firebase.Analytics;
 
 namespace NorriLix
@@ -11,12 +12,8 @@ namespace NorriLix
         {
             if (dimensions != null)
             {
-                // Each dimension is sent as its own event with a single parameter. Three
-                // dimensions produce three events with the same name.
-                foreach (var d in dimensions)
-                {
-                    FirebaseAnalytics.LogEvent(name, d.Key, d.Value);
-                }
+                // All dimensions go as the parameters of one event.
+                FirebaseAnalytics.LogEvent(name, dimensions.Select(d => new Parameter(d.Key, d.Value)).ToArray());
 
                 return;
             }

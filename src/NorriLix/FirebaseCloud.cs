@@ -65,9 +65,8 @@ namespace NorriLix{
             
             // Add the data into Dictionary
             data.AsEnumerable().ToList().ForEach(p => userInfo[p.Key] = p.Value);
-            // This condition holds whenever a snapshot came back, so createdAt is reset on every
-            // submit, not only the first.
-            if (userInfoExist != null )
+            // createdAt is set on the first submit only.
+            if (!userInfoExist.Exists)
             {
                 userInfo["createdAt"] = ServerValue.Timestamp;
             }
@@ -197,7 +196,7 @@ namespace NorriLix{
             // LimitToLast after OrderByValue gives the highest `limit` scores in ascending order,
             // so they are re-sorted descending below. Users without a UserInfo record drop out.
             var snapshot = await db.Child("Score/AllTime").OrderByValue().LimitToLast(limit).GetValueAsync();
-            var scores = await Task.WhenAll(((snapshot.Value) as Dictionary<string, object>).Select(GetUserInfo));
+            var scores = await Task.WhenAll(((snapshot.Value as Dictionary<string, object>) ?? new Dictionary<string, object>()).Select(GetUserInfo));
             var topPlayers = scores.Where(u => u != null).OrderByDescending(u => u.score).ToList();
 
             return new AgentResponse{succeeded = true, payload = topPlayers};
@@ -315,7 +314,7 @@ namespace NorriLix{
                         firstName = $"{g["first_name"]}",
                         lastName = $"{g["last_name"]}",
                     };
-                    request.picture = Social.Info.friends.Where(friend => friend.cloudId == request.senderId).SingleOrDefault().picture;
+                    request.picture = Social.Info.friends.Where(friend => friend.cloudId == request.senderId).SingleOrDefault()?.picture;
                     Social.Info.gifts.Add(request);
                 });
             return true;

@@ -40,6 +40,7 @@ namespace NorriLix
                 picture.Resize(texture.width, texture.height);
                 picture.SetPixels(texture.GetPixels());
                 picture.Apply();
+                request.Dispose();
             };
 
         }

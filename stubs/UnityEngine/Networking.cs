@@ -59,7 +59,7 @@ namespace UnityEngine.Networking
     public class UploadHandler { internal byte[] data; }
     public class UploadHandlerRaw : UploadHandler { public UploadHandlerRaw(byte[] data) { this.data = data; } }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         // Host side: origins named in the code mapped to addresses on this machine.
         public static readonly Dictionary<string, string> origins = new Dictionary<string, string>();
@@ -75,6 +75,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url) { this.url = url; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerBuffer() };
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+        public void Dispose() { } // nothing native to release here
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
