@@ -219,7 +219,7 @@ namespace NorriLix{
                         firstName = f.firstName,
                         lastName = f.lastName,
                         picture = f.picture,
-                        score = int.Parse(snapshotScore?.Value?.ToString() ?? "0")
+                        score = (int)double.Parse(snapshotScore?.Value?.ToString() ?? "0")
                     };
                 } 
                 else
@@ -240,7 +240,7 @@ namespace NorriLix{
                 socialId = snapshot.Child("uid")?.Value.ToString(),
                 firstName = snapshot.Child("first_name")?.Value?.ToString(), 
                 lastName = snapshot.Child("last_name")?.Value?.ToString(),
-                score = int.Parse($"{p.Value}")
+                score = (int)double.Parse($"{p.Value}")
             } : null;
         }
 
