@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ActiveObjectLoop : MonoBehaviour
 {
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     public bool working = true;
     [SerializeField]
     private GameObject targetObj;

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class AspectRatioControl : MonoBehaviour
 {
-    [HeaderAttribute("Setting")]
+    [Header("Setting")]
     public float targetaspect169 = 16.0f / 9.0f;
     public float targetaspect43 = 4.0f / 3.0f;
     public bool reset;

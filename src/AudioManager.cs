@@ -11,10 +11,10 @@ public class AudioManager : MonoBehaviour
     public static AudioManager Instance { get; private set; }
 
     public static readonly string SoundKey = "SoundVolume";
-    [HeaderAttribute("SFX")]
+    [Header("SFX")]
     public List<AudioSource> sfxSourceList = new List<AudioSource>();
 
-    [HeaderAttribute("BGM")]
+    [Header("BGM")]
     public AudioSource bgmSource;
     public BGMType bgmType;
 

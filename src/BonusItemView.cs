@@ -11,20 +11,20 @@ public class BonusItemView : MonoBehaviour
 
     [SerializeField]
     private ParticleSystem particleTakeBonus;
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     [SerializeField]
     Vector3 minPosMask;
 
     [SerializeField]
     Vector3 minScaleMask;
 
-    [SpaceAttribute(10f)]
+    [Space(10)]
     [SerializeField]
     Vector3 maxPosMask;
     [SerializeField]
     Vector3 maxScaleMask;
 
-    [HeaderAttribute("Debugs")]
+    [Header("Debugs")]
     [SerializeField]
     private int currentProgress;
 

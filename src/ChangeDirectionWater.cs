@@ -5,7 +5,7 @@ public class ChangeDirectionWater : MonoBehaviour
     [SerializeField]
     private ParticleSystem particle;
 
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     [SerializeField]
     private float thrust = 100f;
 

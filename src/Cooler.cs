@@ -9,7 +9,7 @@ public class Cooler : MonoBehaviour
     [SerializeField]
     private List<Collider2D> gasCondensationList = new List<Collider2D>();
 
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     [SerializeField]
     private float secPerCondensation = 1f;
 

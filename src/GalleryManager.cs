@@ -18,7 +18,7 @@ public class GalleryManager : MonoBehaviour
     /// </summary>
     public static int animationLevel = -1;
 
-    [HeaderAttribute("SetGroupPosition")]
+    [Header("SetGroupPosition")]
     [SerializeField]
     private bool needGroupPos;
     [SerializeField]
@@ -36,17 +36,17 @@ public class GalleryManager : MonoBehaviour
     [SerializeField]
     private GameObject afterGroup;
 
-    [HeaderAttribute("After Group")]
+    [Header("After Group")]
     [SerializeField]
     private List<Animator> doors;
     [SerializeField]
     private Animator maskWaterAnim;
 
-    [HeaderAttribute("Tutorial")]
+    [Header("Tutorial")]
     [SerializeField]
     private RectTransform tutorial;
 
-    [HeaderAttribute("Jigsaw")]
+    [Header("Jigsaw")]
     [SerializeField]
     private Animator jigsawAnim16_9;
     [SerializeField]

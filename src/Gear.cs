@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 public class Gear : MonoBehaviour
 {
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     [SerializeField]
     private int progressPerTake;
 
@@ -15,7 +15,7 @@ public class Gear : MonoBehaviour
     {
 
     }
-    [SpaceAttribute(10f)]
+    [Space(10)]
     public UnityAction<Transform> callBackProgressSuccess;
 
     /// <summary>

@@ -10,14 +10,14 @@ public class GearView : MonoBehaviour
 
     [SerializeField] private Transform _trfSprMask;
 
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     [SerializeField]
     Vector3 minPosMask;
 
     [SerializeField]
     Vector3 minScaleMask;
 
-    [SpaceAttribute(10f)]
+    [Space(10)]
     [SerializeField]
     Vector3 maxPosMask;
     [SerializeField]

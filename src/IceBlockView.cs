@@ -10,7 +10,7 @@ public class IceBlockView : MonoBehaviour
     [SerializeField]
     GameObject waterPrefab;
 
-    [HeaderAttribute("Settings")]
+    [Header("Settings")]
     [SerializeField]
     private int countWater = 10;
 

@@ -49,7 +49,7 @@ public class ResultUI : MonoBehaviour
 
     private bool skipAnim;
 
-    [HeaderAttribute("Friends")]
+    [Header("Friends")]
     [SerializeField]
     private GameObject friendGroup;
 
