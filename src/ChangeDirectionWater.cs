@@ -25,9 +25,9 @@ public class ChangeDirectionWater : MonoBehaviour
     /// <summary>
     /// Only the thrust along the point's right axis is used; the velocity argument is ignored.
     /// </summary>
-    public void ChangeDirection(Rigidbody2D water, Transform _posAddForce, float oldVelocity)
+    public void ChangeDirection(Rigidbody2D water, Transform posAddForce, float oldVelocity)
     {
-        water.AddForce(_posAddForce.right * thrust);
+        water.AddForce(posAddForce.right * thrust);
     }
 
     private void Update()

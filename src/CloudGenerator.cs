@@ -162,10 +162,10 @@ public class CloudGenerator : MonoBehaviour
     {
         // Fraction already spawned: 750 of 1500 gives 0.5, halfway between full and empty pose. A
         // max of 0 divides by zero.
-        float magnitude = (float)current / max;
+        float progress = (float)current / max;
 
-        maskTrf.localPosition = Vector3.Lerp(maskPosAnim.fullPos, maskPosAnim.emptyPos, magnitude);
-        maskTrf.localScale = Vector3.Lerp(maskPosAnim.fullScale, maskPosAnim.emptyScale, magnitude);
+        maskTrf.localPosition = Vector3.Lerp(maskPosAnim.fullPos, maskPosAnim.emptyPos, progress);
+        maskTrf.localScale = Vector3.Lerp(maskPosAnim.fullScale, maskPosAnim.emptyScale, progress);
     }
 
     public void InstantiateWater(Vector3 pos,bool affectWithItems = true)

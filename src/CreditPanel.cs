@@ -10,8 +10,8 @@ public class CreditPanel : MonoBehaviour
     {
         // The build number is padded to three digits, for example 7 becomes "007". int.Parse
         // throws if the build number is not an integer.
-        string lastIndex = $"{int.Parse(CloudBuildHelper.GetBuildNumber()):000}";
-        version.text = "version " + Application.version + "." +  lastIndex;
+        string buildNumber = $"{int.Parse(CloudBuildHelper.GetBuildNumber()):000}";
+        version.text = "version " + Application.version + "." +  buildNumber;
     }
 
     public void Open()

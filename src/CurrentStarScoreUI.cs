@@ -36,11 +36,11 @@ public class CurrentStarScoreUI : MonoBehaviour
     }
 
 
-    public void UpdateStarScore(float value, bool needAnimateDecease = false)
+    public void UpdateStarScore(float value, bool needAnimateDecrease = false)
     {
         float newValue = value / 100f;
 
-        if (needAnimateDecease)
+        if (needAnimateDecrease)
             UpdateScoreSliderGhost(currentScoreSlider.value);
 
         currentScoreSlider.value = newValue;

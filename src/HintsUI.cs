@@ -104,11 +104,10 @@ public class HintsUI : MonoBehaviour
                 hintProgressList[i].SetStatus(HintProgressUI.Status.CANNOT);
         });
 
-        // When true, there is still a hint left to unlock, even though the name says otherwise.
-        bool isUnlocked = currentHintNextUnlock <= hintData.hints.Count; 
-        unlockHintStepText.text = isUnlocked ? $"ปลดล็อกคำใบ้ขั้นที่ {currentHintNextUnlock}" : "";
-        lockTextGroup.gameObject.SetActive(isUnlocked);
-        unlockedTextGroup.gameObject.SetActive(!isUnlocked);
+        bool hasHintToUnlock = currentHintNextUnlock <= hintData.hints.Count; 
+        unlockHintStepText.text = hasHintToUnlock ? $"ปลดล็อกคำใบ้ขั้นที่ {currentHintNextUnlock}" : "";
+        lockTextGroup.SetActive(hasHintToUnlock);
+        unlockedTextGroup.SetActive(!hasHintToUnlock);
         
         amountCandyText.text = candyMessages[0] + UserData.Instance.playerProfile.candy + candyMessages[1];
         

@@ -47,7 +47,7 @@ public class LoginManager : MonoBehaviour
         Cloud.Init(new FirebaseCloud());
         await Task.Delay(2000);
 
-        var loggedIn = await Social.Login(params1: null);
+        var loggedIn = await Social.Login(username: null);
 
         if (loggedIn)
         {
@@ -76,7 +76,7 @@ public class LoginManager : MonoBehaviour
         Social.Init(new PrivateSocial());
         Local.Init();
         await Task.Delay(2000);
-        var loggedIn = await Social.Login(params1: null);
+        var loggedIn = await Social.Login(username: null);
         if (loggedIn)
         {
             Local.LoadProfile();

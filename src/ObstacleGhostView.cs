@@ -33,9 +33,9 @@ public class ObstacleGhostView : MonoBehaviour
 
     private void UpdateFollowing()
     {
-        var klat = target.transform.position - transform.position; 
-        var maxSpeed = GetSpeedDraging(klat.magnitude);
-        rigid.velocity = klat.normalized * maxSpeed;
+        var direction = target.transform.position - transform.position; 
+        var maxSpeed = GetSpeedDraging(direction.magnitude);
+        rigid.velocity = direction.normalized * maxSpeed;
     }
 
     private float GetSpeedDraging(float magnitude)

@@ -37,7 +37,7 @@ public class ResultUI : MonoBehaviour
     [SerializeField]
     private float secScoreRun = 1.5f;
 
-    private bool destroy;
+    private bool destroyed;
 
     private int score;
 
@@ -60,7 +60,7 @@ public class ResultUI : MonoBehaviour
 
     private void Awake()
     {
-        destroy = false;
+        destroyed = false;
         rectTransform = GetComponent<RectTransform>();
         rectTransform.gameObject.SetActive(false);
         // Sharing is only offered to Facebook users.
@@ -96,11 +96,11 @@ public class ResultUI : MonoBehaviour
 
     private void OnDestroy()
     {
-        destroy = true;
+        destroyed = true;
     }
 
     /// <summary>
-    /// Counts the score up from 0 over secScoreRun seconds; destroy stops the async loop touching
+    /// Counts the score up from 0 over secScoreRun seconds; destroyed stops the async loop touching
     /// UI after this object goes away.
     /// </summary>
     public async void SetScore(int score, bool bonus, int star)
@@ -108,7 +108,7 @@ public class ResultUI : MonoBehaviour
         // Stored first, so Share during the count posts this run's score.
         this.score = score;
         step = 0;
-        while (!destroy && step <= 1)
+        while (!destroyed && step <= 1)
         {
             step += Time.deltaTime / secScoreRun;
             // Example: score 12345 at step 0.5 shows "SCORE 6,172".
@@ -116,19 +116,19 @@ public class ResultUI : MonoBehaviour
             await Task.Delay(10);
         }
 
-        if (!destroy)
+        if (!destroyed)
         {
             scoreText.text = $"SCORE {score.ToString("#,##0")}";
         }
 
         // Waits for the star animation named for the star count, e.g. Get3StarAnim, unless
         // skipped.
-        if (!skipAnim && !destroy)
+        if (!skipAnim && !destroyed)
         {
             await WaitAnimationEnded(starAnim, $"Get{star}StarAnim");
         }
 
-        if (destroy)
+        if (destroyed)
         {
             return;
         }

@@ -177,11 +177,11 @@ public class SelectStage : MonoBehaviour
         if (!needCheckWorldUnlock) { return; }
 
         // Stars are summed across every stage in the profile, not only this world's.
-        bool canGoWorld2 = UserData.Instance.stageProfile.stages.Sum(s => s.star) >= requiesStarUnlock;
+        bool worldUnlocked = UserData.Instance.stageProfile.stages.Sum(s => s.star) >= requiesStarUnlock;
 
         requiesStarUnlockText.text = string.Format("x{0}", requiesStarUnlock);
         // Popups here are hidden by moving them 10000 units up rather than deactivating them.
-        rTrfPopupWorldLocked.anchoredPosition = canGoWorld2 ? Vector2.up * 10000f : Vector2.zero;
+        rTrfPopupWorldLocked.anchoredPosition = worldUnlocked ? Vector2.up * 10000f : Vector2.zero;
     }
 
     private void UpdateSelectButtons()
@@ -309,11 +309,11 @@ public class SelectStage : MonoBehaviour
         starSlider.value = (float)sumStar / 90;
     }
 
-    private int GetIndexItem(int nextStage)
+    private int GetIndexItem(int stage)
     {
         // Turns a global stage into a 0 to 9 button index for this world, for example stage 13 in
         // world 2 gives 2; values outside the world are clamped.
-        return Mathf.Clamp(nextStage - 10 * (world - 1) - 1, 0, 9);
+        return Mathf.Clamp(stage - 10 * (world - 1) - 1, 0, 9);
     }
 
     public void Select(int stage)
@@ -413,12 +413,12 @@ public class SelectStage : MonoBehaviour
 
         Vector3 scrollCenter = scrollRectTrf.position + (Vector3)scrollRectTrf.rect.center;
         Vector3 itemCenter = target.position;
-        Vector3 speed = scrollCenter - itemCenter;
-        speed.z = 0f;
+        Vector3 offset = scrollCenter - itemCenter;
+        offset.z = 0f;
 
         RectTransform content = scrollRect.content;
         // Only x moves; the content keeps its vertical position.
-        Vector3 contentPosition = content.position + speed;
+        Vector3 contentPosition = content.position + offset;
         contentPosition.y = content.position.y;
 
         content.position = contentPosition;

@@ -138,10 +138,10 @@ public class SkillPanel : MonoBehaviour {
     }
 
     void CheckActiveErrorIcon(int typeIdx, Vector3 position) {
-        var isActive = IsCurrentPointerCanPlaceSkill((TypeSkill)typeIdx,position);
+        var canPlace = IsCurrentPointerCanPlaceSkill((TypeSkill)typeIdx,position);
         // The error icon stays hidden over UI. Dropping there still fails and returns the skill,
         // but without the error icon.
-        errorIconImg.gameObject.SetActive(!isActive && !IsPointerOverUIObject());
+        errorIconImg.SetActive(!canPlace && !IsPointerOverUIObject());
 
         errorIconImg.transform.position = Input.mousePosition;
     }

@@ -95,7 +95,7 @@ public class StageSelectPopup : MonoBehaviour
     private async Task<bool> SetupScore(StageData data, StageProfileData profile)
     {
         friendGroup.SetActive(Social.Info.network == "Facebook");
-        var playerProfile = new UserInfo {
+        var playerInfo = new UserInfo {
             socialId = Social.Info.userId,
             firstName = Social.Info.network == "Facebook" ? Social.Info.firstName : "Guest",
             lastName = Social.Info.lastName,
@@ -113,10 +113,10 @@ public class StageSelectPopup : MonoBehaviour
             {
                 var profiles = (List<UserInfo>) result.payload;
 
-                profiles.Add(playerProfile);
+                profiles.Add(playerInfo);
                 UserData.Instance.SetupTopFriends(profiles);
                 profiles = profiles.OrderByDescending(u => u.score).ToList();
-                this.playerProfile.SetupData(profiles.IndexOf(playerProfile) + 1, playerProfile);
+                playerProfile.SetupData(profiles.IndexOf(playerInfo) + 1, playerInfo);
                 for (var i = 0; i < friends.Count; i++)
                 {
                     if (i < profiles.Count)
@@ -134,16 +134,16 @@ public class StageSelectPopup : MonoBehaviour
             else
             {
                 var profiles = new List<UserInfo>();
-                profiles.Add(playerProfile);
+                profiles.Add(playerInfo);
                 UserData.Instance.SetupTopFriends(profiles);
-                this.playerProfile.SetupData(1, playerProfile);
+                playerProfile.SetupData(1, playerInfo);
                 friendGroup.SetActive(false);
             }
         }
         else
         {
             UserData.Instance.SetupTopFriends(new List<UserInfo>());
-            this.playerProfile.SetupData(1, playerProfile);
+            playerProfile.SetupData(1, playerInfo);
             friendGroup.SetActive(false);
         }
         return true;

@@ -26,9 +26,9 @@ public class TimeExtension
             await Task.Delay(1000);
         }
 
-        JObject timestamp = JsonConvert.DeserializeObject<JObject>(getTimestamp.webRequest.downloadHandler.text);
+        JObject response = JsonConvert.DeserializeObject<JObject>(getTimestamp.webRequest.downloadHandler.text);
         // A failed request or a body that is not JSON throws here instead of returning a value.
-        return (long)timestamp["timestamp"];
+        return (long)response["timestamp"];
     }
 
     /// <summary>

@@ -169,10 +169,10 @@ public class UserData : MonoBehaviour
         SetOpenWorldAnim(world, 2);
     }
 
-    void SetOpenWorldAnim(int world, int idx)
+    void SetOpenWorldAnim(int world, int state)
     {
-        if (world == 2) playerProfile.openWorld2Anim = idx;
-        else if (world == 3) playerProfile.openWorld3Anim = idx;
+        if (world == 2) playerProfile.openWorld2Anim = state;
+        else if (world == 3) playerProfile.openWorld3Anim = state;
         SaveProfile();
     }
 

@@ -23,7 +23,7 @@ public class WhiteStar : StateMachineBehaviour
     /// Picks a value from 0 to 3 on each entry. The integer Random.Range excludes its upper bound
     /// of 4.
     /// </summary>
-    public override void OnStateMachineEnter(Animator animator, int State)
+    public override void OnStateMachineEnter(Animator animator, int stateMachinePathHash)
     {
         animator.SetInteger("random", Random.Range(0, 4));
     }

@@ -77,14 +77,14 @@ namespace NorriLix
         {
             string scoreKey = "/Score/" + data["network"] + "/" + userKey;
 
-            UnityWebRequestAsyncOperation checkUser = (GetWebRequest(scoreKey, "GET")).SendWebRequest();
+            UnityWebRequestAsyncOperation checkScore = (GetWebRequest(scoreKey, "GET")).SendWebRequest();
 
-            while (!checkUser.isDone)
+            while (!checkScore.isDone)
             {
                 await Task.Delay(1000);
             }
 
-            JObject result = JsonConvert.DeserializeObject<JObject>(checkUser.webRequest.downloadHandler.text);
+            JObject result = JsonConvert.DeserializeObject<JObject>(checkScore.webRequest.downloadHandler.text);
 
             if ((result?.Value<int>("score") ?? 0) > int.Parse(data["score"]))
             {

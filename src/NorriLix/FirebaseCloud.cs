@@ -104,10 +104,10 @@ namespace NorriLix{
                 if(loggedInData == null) throw new Exception();
                 userId = loggedInData.UserId;
 
-                var _profile = new UserProfile {
+                var profile = new UserProfile {
                     DisplayName = userData["first_name"] + " " +  userData["last_name"]
                 };
-                await loggedInData.UpdateUserProfileAsync(_profile);
+                await loggedInData.UpdateUserProfileAsync(profile);
             }
 
             else if (userData["network"] == "Firebase")
@@ -343,8 +343,8 @@ namespace NorriLix{
         public async Task<AgentResponse> GetValueAsync(string path)
         {
             try{
-                var arg = await db.Child(path).GetValueAsync();
-                return new AgentResponse{succeeded = true, payload = arg};
+                var snapshot = await db.Child(path).GetValueAsync();
+                return new AgentResponse{succeeded = true, payload = snapshot};
             }catch(Exception e){
                 return new AgentResponse{succeeded = false, payload = e.Message};
             }

@@ -42,9 +42,9 @@ namespace NorriLix
             Info = new SocialInfo();
         }
 
-        public static Task<bool> Login(string params1 = null, string params2 = null)
+        public static Task<bool> Login(string username = null, string password = null)
         {
-            return Agent.Login(params1, params2);
+            return Agent.Login(username, password);
         }
 
         public static Task<bool> Logout()
