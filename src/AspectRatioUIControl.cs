@@ -3,8 +3,8 @@ using UnityEngine;
 public class AspectRatioUIControl : MonoBehaviour
 {
     [Header("Setting")]
-    public float targetaspect169 = 1.7777778f;
-    public float targetaspect43 = 1.3333334f;
+    public float targetaspect169 = 16.0f / 9.0f;
+    public float targetaspect43 = 4.0f / 3.0f;
 
     private float screenWidth = -1;
     private float screenHeight = -1;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Melts one ice block and evaporates queued water on separate per-second timers, only while the
-/// game status is not the enum default.
+/// game status is not BEFORE_RAIN.
 /// </summary>
 public class Heater : MonoBehaviour
 {
@@ -74,7 +74,7 @@ public class Heater : MonoBehaviour
         if (secDelayEvaporateWater > 0f) secDelayEvaporateWater -= Time.deltaTime;
         // Timers count down even while paused, so the first action after play resumes can happen
         // at once.
-        if (waterEvaporateList.Count > 0 && GameManager.Instance.status != default(GameManager.Status) && secDelayEvaporateWater <= 0f)
+        if (waterEvaporateList.Count > 0 && GameManager.Instance.status != GameManager.Status.BEFORE_RAIN && secDelayEvaporateWater <= 0f)
         {
             secDelayEvaporateWater = secPerEvaporateWater;
 
@@ -91,7 +91,7 @@ public class Heater : MonoBehaviour
     private void LoopCheckMeltingIceBlock()
     {
         if (secDelayMeltingIceBlock > 0f) secDelayMeltingIceBlock -= Time.deltaTime;
-        if (iceBlockView != null && GameManager.Instance.status != default(GameManager.Status) && secDelayMeltingIceBlock <= 0f)
+        if (iceBlockView != null && GameManager.Instance.status != GameManager.Status.BEFORE_RAIN && secDelayMeltingIceBlock <= 0f)
         {
             secDelayMeltingIceBlock = secPerMeltingIceBlock;
             iceBlockView.Melting();

@@ -173,7 +173,7 @@ public class StageSelectPopup : MonoBehaviour
             return;
         }
 
-        AnalyticManager.LogEvent("started", data.stage);
+        AnalyticManager.LogEvent(AnalyticManager.STARTED, data.stage);
         await SceneTransition.Instance.TransitionAsync(SceneTransition.Mode.FADE_IN);
         UserData.Instance.StampLastStageSelect(data.stage);
         if (!string.IsNullOrEmpty(data.storySceneName))
