@@ -42,7 +42,7 @@ public class AreaClickTutorial : MonoBehaviour
         RaycastHit2D hit = Physics2D.GetRayIntersection(Camera.main.ScreenPointToRay(Input.mousePosition), Mathf.Infinity);
         if (hit)
         {
-            if (hit.transform.gameObject.gameObject == this.gameObject)
+            if (hit.transform.gameObject == this.gameObject)
                 return true;
         }
         return false;

@@ -21,7 +21,7 @@ public class AspectRatioControl : MonoBehaviour
 
     private void Awake()
     {
-        var windowaspect = (float)Screen.width / (float)Screen.height;
+        var windowaspect = (float)Screen.width / Screen.height;
         Debug.Log(string.Format("windowaspect: {0} cameraaspect:{1}", windowaspect, Camera.main.aspect));
 
 

@@ -14,7 +14,7 @@ public class AspectRatioUIControl : MonoBehaviour
 
     private void Awake()
     {
-        float windowaspect = (float)Screen.width / (float)Screen.height;
+        float windowaspect = (float)Screen.width / Screen.height;
         screenWidth = Screen.width;
         screenHeight = Screen.height;
 

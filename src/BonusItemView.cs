@@ -39,7 +39,7 @@ public class BonusItemView : MonoBehaviour
     /// </summary>
     private void SetParticle()
     {
-        particleTakeBonus.transform.gameObject.SetActive(false);
+        particleTakeBonus.gameObject.SetActive(false);
         particleTakeBonus.transform.SetParent(null);
         particleTakeBonus.transform.position = transform.position;
     }
@@ -66,7 +66,7 @@ public class BonusItemView : MonoBehaviour
         // 100 leaves it hidden.
         if (progress == 1)
         {
-            particleTakeBonus.transform.gameObject.SetActive(true);
+            particleTakeBonus.gameObject.SetActive(true);
         }
     }
 
@@ -78,7 +78,7 @@ public class BonusItemView : MonoBehaviour
             progressValue += progressPerTake;
             currentProgress = progressValue;
             // Each drop taken is removed from play.
-            waterObj.gameObject.SetActive(false);
+            waterObj.SetActive(false);
             UpdateProgress(progressValue);
             if (progressValue >= 100)
             {

@@ -105,7 +105,7 @@ public class CloudGenerator : MonoBehaviour
                     GameManager.Instance.SetGameStatus(GameManager.Status.AFTER_RAIN);
                     GameManager.Instance.hintsUI?.EnableHintButton(false);
                     GameManager.Instance.skillPanel?.ShowPanel(false);
-                    arrowAnim.transform.gameObject.SetActive(false);
+                    arrowAnim.gameObject.SetActive(false);
                     break;
             }
         }
@@ -173,7 +173,7 @@ public class CloudGenerator : MonoBehaviour
         var water = Instantiate(waterPrefab);
         // Short random suffix only for telling drops apart in the hierarchy; it is not guaranteed
         // unique.
-        water.name = "Water:" + (Guid.NewGuid()).ToString().Substring(0, 3);
+        water.name = "Water:" + Guid.NewGuid().ToString().Substring(0, 3);
         water.SetRigidHit(rigidWaterHit);
         // Parented without keeping world position, so the world position is assigned afterwards.
         water.transform.SetParent(waterParent, false);
@@ -222,7 +222,7 @@ public class CloudGenerator : MonoBehaviour
 
         // Only the first collider hit by the ray counts, so anything in front of the cloud blocks
         // the tap.
-        if (hit && hit.transform.gameObject.gameObject == gameObject)
+        if (hit && hit.transform.gameObject == gameObject)
             return true;
         else
             return false;

@@ -75,7 +75,7 @@ public class FirebaseCloudExtension
             return new AgentResponse{succeeded = false};
         }
 
-        string path = $"Score/{string.Format("Stage-{0}", stage)}/{Cloud.UserId}";
+        string path = $"Score/Stage-{stage}/{Cloud.UserId}";
 
         AgentResponse response =  await Cloud.Agent.GetValueAsync(path);
         if(!response.succeeded)
@@ -84,9 +84,9 @@ public class FirebaseCloudExtension
         }
 
         // A missing or null stored value counts as 0, so any positive first score is saved.
-        DataSnapshot snapshot = response.payload != null ? (DataSnapshot) response.payload : null;
+        DataSnapshot snapshot = (DataSnapshot) response.payload;
 
-        if(score > System.Double.Parse(snapshot != null ? (snapshot.Value ?? "0").ToString(): "0"))
+        if(score > double.Parse(snapshot != null ? (snapshot.Value ?? "0").ToString(): "0"))
         {
             await Cloud.Agent.SetValueAsync(path, score);
         }
@@ -109,21 +109,21 @@ public class FirebaseCloudExtension
                 return null;
             }
 
-            DataSnapshot socialSnapshot = socialIdResp.payload != null ? (DataSnapshot) socialIdResp.payload : null;
+            DataSnapshot socialSnapshot = (DataSnapshot) socialIdResp.payload;
             if(socialSnapshot == null || socialSnapshot.Value == null)
             {
                 return null;
             }
 
-            AgentResponse scoreResp = await Cloud.Agent.GetValueAsync($"Score/{string.Format("Stage-{0}", stage)}/{socialSnapshot.Value.ToString()}");
+            AgentResponse scoreResp = await Cloud.Agent.GetValueAsync($"Score/Stage-{stage}/{socialSnapshot.Value.ToString()}");
 
             // A failed score read still lists the friend, with score 0.
             int score = 0;
             if(scoreResp.succeeded)
             {
-                DataSnapshot scoreSnapshot = scoreResp.payload != null ? (DataSnapshot) scoreResp.payload : null;
+                DataSnapshot scoreSnapshot = (DataSnapshot) scoreResp.payload;
                 // Parsed as the double SubmitStageRanking writes; a fractional part is dropped.
-                score = (int)System.Double.Parse(scoreSnapshot != null ? (scoreSnapshot.Value ?? "0").ToString(): "0");
+                score = (int)double.Parse(scoreSnapshot != null ? (scoreSnapshot.Value ?? "0").ToString(): "0");
             }
 
             return new UserInfo 

@@ -60,13 +60,12 @@ public class FriendProfileUI : MonoBehaviour
         main.loadingPanel.anchoredPosition = Vector2.zero;
         var response = await Social.SendGift(info.socialId, "pieceCandy=1");
         sendGift.interactable = false;
-        int timeToWait = 0;
         if (response.succeeded)
         {
             await FirebaseCloudExtension.PushSendGiftNotification(info.socialId);
             PopupUI.Instance.Open("ส่งของขวัญสำเร็จ", 3f);
         }
-        else if (int.TryParse(response.payload.ToString(), out timeToWait))
+        else if (int.TryParse(response.payload.ToString(), out int timeToWait))
         {
             PopupUI.Instance.OpenGiftDelay(timeToWait);
         }

@@ -131,7 +131,7 @@ public class GalleryManager : MonoBehaviour
             // counted but show nothing.
             if (jigsaws.Count > i)
             {
-                jigsaws[i].gameObject.SetActive(active);
+                jigsaws[i].SetActive(active);
             }
 
             if (active)

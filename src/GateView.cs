@@ -22,7 +22,7 @@ public class GateView : MonoBehaviour
     void OnDestroy()
     {
         // Ends the SetGate loop at its next check.
-        this.working = false;
+        working = false;
     }
 
     public async void SetGate(bool isOpen)

@@ -78,7 +78,7 @@ public class GearUI : MonoBehaviour
 
     private void ReturnGhost(GameObject ghost)
     {
-        ghost.gameObject.SetActive(false);
+        ghost.SetActive(false);
         ghostGearList.Add(ghost);
     }
 
@@ -92,13 +92,13 @@ public class GearUI : MonoBehaviour
         if (ghostGearList.Count > 0)
         {
             ghost = ghostGearList[0];
-            ghost.gameObject.SetActive(true);
+            ghost.SetActive(true);
             ghostGearList.RemoveAt(0);
         }
         else
         {
             ghost = Instantiate(ghostGearPF);
-            ghost.gameObject.SetActive(true);
+            ghost.SetActive(true);
             ghost.transform.SetParent(transform, false);
         }
         return ghost;

@@ -73,7 +73,7 @@ public class HintsUI : MonoBehaviour
             if (anim != null)
             {
                 hints.Add(anim);
-                anim.gameObject.SetActive(false);
+                anim.SetActive(false);
             }
             else
                 Debug.LogError($"Hint Animation ({h.nameAnim}) not found on this scene please check!");

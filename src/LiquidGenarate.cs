@@ -10,7 +10,7 @@ public class LiquidGenarate : MonoBehaviour {
     {
         for (int i = 0; i < _numLiquid; i++)
         {
-            GameObject newLiquid = (GameObject)Instantiate(_prefab);
+            GameObject newLiquid = Instantiate(_prefab);
             // Offsets run from minus half to plus half of each extent, e.g. width 2 gives x in
             // [-1, 1].
             float posx = Random.Range(-1f, 1f) * _width / 2;

@@ -37,7 +37,7 @@ public class Score : MonoBehaviour
         if (totalSkillCnt != 0)
         {
             // Unused skills earn their share: 1 of 4 used gives 75% of maxSkillScore.
-            score += scoreData.maxSkillScore * ((float)(totalSkillCnt - skillUsed) / (float)totalSkillCnt);
+            score += scoreData.maxSkillScore * ((float)(totalSkillCnt - skillUsed) / totalSkillCnt);
         }
 
         score += scoreData.bonusItemScore * bonusItemCnt;

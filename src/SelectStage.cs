@@ -157,7 +157,7 @@ public class SelectStage : MonoBehaviour
     {
         // The state change happens on a later frame, so it first waits for the named state to
         // become current, or normalizedTime would belong to the previous state.
-        while (!(anim.GetCurrentAnimatorStateInfo(0).IsName(stateName)))
+        while (!anim.GetCurrentAnimatorStateInfo(0).IsName(stateName))
         {
             await Task.Delay(20);
         }

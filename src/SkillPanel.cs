@@ -101,7 +101,7 @@ public class SkillPanel : MonoBehaviour {
         if(!CanDragForPlaceSkill(typeIdx)) return;
 
         currentGhost = GetGhost((TypeSkill)typeIdx);
-        currentGhost.gameObject.SetActive(true);
+        currentGhost.SetActive(true);
 
         // The count drops at drag start. The display therefore shows the reduced stock while the
         // ghost is held.
@@ -152,9 +152,9 @@ public class SkillPanel : MonoBehaviour {
         // Parked far away so that on its next activation the ghost does not sit at the last drop
         // point until DragSkill moves it.
         currentGhost.transform.position = Vector3.up * 10000;
-        currentGhost.gameObject.SetActive(false);
+        currentGhost.SetActive(false);
 
-        errorIconImg.gameObject.SetActive(false);
+        errorIconImg.SetActive(false);
         // Cleared before placing so that repeated drag callbacks hit the null guards and cannot
         // place or refund twice.
         currentGhost = null;
@@ -178,7 +178,7 @@ public class SkillPanel : MonoBehaviour {
             }
 
             if(GameManager.Instance.tutorialScene) {
-                if(GameManager.Instance.tutorialScene && !IsCurrentPointerCanPlaceSkillForTutorial(position)) {
+                if(!IsCurrentPointerCanPlaceSkillForTutorial(position)) {
                     ReturnAmount(type);
                     return;
                 }
@@ -193,8 +193,7 @@ public class SkillPanel : MonoBehaviour {
             }
 
             // Only non-tutorial placements are logged to the stage.
-            var singleSkill = GenerateSkill(type, position);
-            GameManager.Instance.ActiveSkill(singleSkill);
+            GameManager.Instance.ActiveSkill(GenerateSkill(type, position));
             GameManager.Instance.stage.LogUseSkill();
         } else {
             ReturnAmount(type);

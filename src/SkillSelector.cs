@@ -15,13 +15,13 @@ public class SkillSelector : MonoBehaviour {
 
     public void Active() {
         IsActive = true;
-        selector.gameObject.SetActive(true);
+        selector.SetActive(true);
         OnActive.Invoke(true);
     }
 
     public void Inactive() {
         IsActive = false;
-        selector.gameObject.SetActive(false);
+        selector.SetActive(false);
         OnActive.Invoke(false);
     }
 }

@@ -38,7 +38,7 @@ public class SpeakerHintUI : MonoBehaviour
             dots[i].gameObject.SetActive(i < amountHint);
             // Dots at indexes below the unlocked count are lit. ShowHint then marks the current
             // one.
-            dots[i].SetDot((i < currentStepUnlocked ? DotSpeakerHint.Status.Active : DotSpeakerHint.Status.Inactive));
+            dots[i].SetDot(i < currentStepUnlocked ? DotSpeakerHint.Status.Active : DotSpeakerHint.Status.Inactive);
         });
     }
     

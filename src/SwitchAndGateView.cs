@@ -22,7 +22,7 @@ public class SwitchAndGateView : MonoBehaviour
 
     void Setup()
     {
-        this.switches.ForEach(sw => sw.OnStatusChanged += SwichStatusChanged);
+        switches.ForEach(sw => sw.OnStatusChanged += SwichStatusChanged);
     }
 
     void SwichStatusChanged(SwitchView.Status s)
@@ -32,9 +32,9 @@ public class SwitchAndGateView : MonoBehaviour
         Status stat = switches.Any(sw => sw.status == SwitchView.Status.OFF) ? Status.OFF : Status.ON;
 
         // Gates restart only when the combined state changes.
-        if (this.status != stat)
+        if (status != stat)
         {
-            this.status = stat;
+            status = stat;
             gates.ForEach(g => g.SetGate(status == Status.ON));
         }
     }

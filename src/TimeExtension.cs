@@ -49,6 +49,6 @@ public class TimeExtension
     {
         // Unspecified and Local kinds are treated as local time and converted to UTC; the result
         // is in seconds.
-        return (double)(System.TimeZoneInfo.ConvertTimeToUtc(dateTime) - new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc)).TotalSeconds;
+        return (System.TimeZoneInfo.ConvertTimeToUtc(dateTime) - new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc)).TotalSeconds;
     }
 }

@@ -39,7 +39,7 @@ public class Tutorial : MonoBehaviour
         if (!canSkip)
             return;
         anim.gameObject.SetActive(false);
-        mainObj.gameObject.SetActive(false);
+        mainObj.SetActive(false);
     }
 
     /// <summary>

@@ -30,7 +30,7 @@ public class UserProfileUI : MonoBehaviour
             info = user;
             this.rank.text = $"{rank}";
             name.text = user.firstName;
-            score.text = $"{user.score.ToString("#,##0")}";
+            score.text = user.score.ToString("#,##0");
             if (Social.Info.network != "Facebook")
             {
                 profile.texture = defaultImg;

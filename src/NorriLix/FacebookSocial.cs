@@ -72,7 +72,7 @@ namespace NorriLix
         {
             FB.LogOut();
             Social.Info.loggedIn = false;
-            return Task.FromResult<bool>(true);
+            return Task.FromResult(true);
         }
 
         public Task<bool> PostRecommend()

@@ -167,7 +167,7 @@ namespace NorriLix
             }
             else
             {
-                Debug.Log($"no profile found in the cloud");
+                Debug.Log("no profile found in the cloud");
             }
 
 

@@ -171,8 +171,7 @@ namespace NorriLix{
             Debug.Log("LoadProfile userId:" + userId);
             if(string.IsNullOrEmpty(userId)) return false;
 
-            var arg = await db.Child("Save").Child(userId).GetValueAsync();
-            DataSnapshot snapshot = arg;
+            DataSnapshot snapshot = await db.Child("Save").Child(userId).GetValueAsync();
 
             if(snapshot != null && snapshot.Value != null)
             {
