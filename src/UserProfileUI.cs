@@ -39,7 +39,6 @@ public class UserProfileUI : MonoBehaviour
             {
                 profile.texture = defaultImg;
                 WaitingToLoadPicture();
-                profile.texture = user.picture.width == 0 ? defaultImg : user.picture;
             }
             switch (rank)
             {
